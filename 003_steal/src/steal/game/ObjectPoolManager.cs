@@ -1,0 +1,51 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace steal.game {
+	[System.Serializable]
+	public class PoolDesc {
+		public GameObject prefab;
+		public int capacity = 10;
+	}
+
+	public class ObjectPoolManager:MonoBehaviour {
+
+		public PoolDesc[] pools;
+
+		public static ObjectPoolManager instance { get; private set; }
+
+		private List<ObjectPool> _poolDict;
+
+		/// <summary>
+		/// instance is set only after all pools are built; with several managers it holds the last
+		/// one to wake.
+		/// </summary>
+		void Awake () {
+			_poolDict = new List<ObjectPool>();
+			for (int i=0;i<pools.Length;i++) {
+				string name = pools[i].prefab.name;
+				ObjectPool pool = new ObjectPool(pools[i].capacity,pools[i].prefab);
+				_poolDict.Add(pool);
+			}
+			instance = this;
+		}
+
+
+		/// <summary>
+		/// Returns the first pool with a matching name, or null when none matches.
+		/// </summary>
+		public ObjectPool GetPool(string name) {
+			for (int i=0;i<_poolDict.Count;i++) {
+				if (_poolDict[i].name == name) {
+					return _poolDict[i];
+				}
+			}
+			return null;
+		}
+
+
+
+
+
+	}
+}
