@@ -15,7 +15,7 @@ namespace steal {
 			var ctrl = UnityEngine.Object.FindObjectOfType(typeof(TouchController)) as TouchController;
 			injectionBinder.Bind<TouchController>().To(ctrl).ToSingleton().CrossContext();
 			
-			mediationBinder.Bind<HUDView>().To<HUDViewMediator>();
+			mediationBinder.Bind<HUDViewNGUI>().To<HUDViewMediator>();
 		}
 	}
 }

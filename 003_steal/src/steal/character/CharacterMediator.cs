@@ -45,6 +45,11 @@ namespace steal.character
             
         }
 
+        void Update()
+        {
+            if (_animationFsm != null) _animationFsm.Update(Time.deltaTime);
+        }
+
         public void RegisterController()
         {
             // Without a PlayerController an NPCController is assumed; if both are missing this

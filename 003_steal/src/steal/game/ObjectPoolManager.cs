@@ -14,17 +14,17 @@ namespace steal.game {
 
 		public static ObjectPoolManager instance { get; private set; }
 
-		private List<ObjectPool> _poolDict;
+		private List<Pool> _poolDict;
 
 		/// <summary>
 		/// instance is set only after all pools are built; with several managers it holds the last
 		/// one to wake.
 		/// </summary>
 		void Awake () {
-			_poolDict = new List<ObjectPool>();
+			_poolDict = new List<Pool>();
 			for (int i=0;i<pools.Length;i++) {
 				string name = pools[i].prefab.name;
-				ObjectPool pool = new ObjectPool(pools[i].capacity,pools[i].prefab);
+				Pool pool = new Pool(pools[i].capacity,pools[i].prefab,transform);
 				_poolDict.Add(pool);
 			}
 			instance = this;
@@ -34,7 +34,7 @@ namespace steal.game {
 		/// <summary>
 		/// Returns the first pool with a matching name, or null when none matches.
 		/// </summary>
-		public ObjectPool GetPool(string name) {
+		public Pool GetPool(string name) {
 			for (int i=0;i<_poolDict.Count;i++) {
 				if (_poolDict[i].name == name) {
 					return _poolDict[i];

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using steal.game;
 using System.Collections;
-using UniEvent;
 using strange.extensions.injector.api;
 using strange.extensions.mediation.impl;
 using steal.audio;

@@ -3,7 +3,6 @@ using strange.extensions.signal.impl;
 using strange.extensions.mediation.impl;
 using steal.weapon;
 using steal.character.model;
-using steal.character.control;
 using steal.game;
 using strange.extensions.dispatcher.eventdispatcher.api;
 
@@ -49,6 +48,10 @@ namespace steal.character.controller {
         void Awake() {
             _startPosition = transform.position;
             _startRotation = transform.rotation;
+            capsuleCollider = GetComponentInChildren<CapsuleCollider>();
+            losCone = GetComponentInChildren<LineOfSightCone>();
+            navigator = GetComponentInChildren<Navigator2>();
+            weaponList = GetComponentsInChildren<ProjectileWeapon>(true);
         }
 
         void Start() {

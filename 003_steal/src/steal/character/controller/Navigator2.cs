@@ -75,7 +75,7 @@ namespace steal.character.controller {
             base.Awake();
             _tr = transform;
             var collider     = GetComponentInChildren<CapsuleCollider>();
-            _motor           = new SimpleMotor(collider);
+            _motor           = new CharacterMotor(collider);
         }
 
         void Start() {

@@ -58,6 +58,9 @@ namespace steal.character.controller {
         }
 
         internal void init() {
+            capsuleCollider = GetComponentInChildren<CapsuleCollider>();
+            weaponList      = GetComponentsInChildren<ProjectileWeapon>(true);
+            gadgetList      = GetComponentsInChildren<GadgetMonoBehaviour>(true);
             _input           = new PlayerMotorInput(_inputDevice);
             // Interpolation smooths the rigidbody's drawn motion between physics steps.
             capsuleCollider.rigidbody.interpolation = RigidbodyInterpolation.Interpolate;

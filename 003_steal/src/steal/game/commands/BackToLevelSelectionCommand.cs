@@ -1,7 +1,6 @@
 using UnityEngine;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
-using steal.level;
 
 namespace steal.game.commands
 {
