@@ -92,19 +92,7 @@ public static partial class Scenes
 		los.length = 8;
 		los.minDistance = 1;
 
-		var view = guard.Add<CharacterView>();
-		view.anim = guard.Add<Animation>();
-		foreach (string clip in RobotClips) view.anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-		view.animSet = RobotAnimSet;
-		view.OnDeathSoundID = "death";
-		view.OnJumpSoundID = "jump";
-		view.deathFx = ExplosionTemplate;
-		guard.Add<AudioSource>();
-
-		var capsule = guard.Add<CapsuleCollider>();
-		capsule.height = 2;
-		capsule.radius = 0.5f;
-		guard.Add<Rigidbody>();
+		Body(guard, RobotClips, RobotAnimSet);
 		npc.lootDropper = guard.Add<LootDropper>();
 		npc.lootDropper.lootCollection = GuardLoot;
 

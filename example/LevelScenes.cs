@@ -87,20 +87,13 @@ public static partial class Scenes
 		return go;
 	}
 
-	static GameObject Player()
+	/// <summary>A character's body: its view with clips and anim set, sounds, capsule and rigidbody.</summary>
+	static CharacterView Body(GameObject go, string[] clips, CharacterAnimSet animSet)
 	{
-		var go = new GameObject("Player") { tag = "Player", layer = Build.PlayerLayer };
-		go.Add<PlayerController>().defaultWeapon = "none";
 		var view = go.Add<CharacterView>();
 		view.anim = go.Add<Animation>();
-		foreach (string clip in HumanClips) view.anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-		view.animSet = ScriptableObject.CreateInstance<CharacterAnimSet>();
-		view.animSet.characterType = CharacterAnimSet.TYPE_HUMAN;
-		view.animSet.setData = new[]
-		{
-			AnimSet("grenade", "idleBreathing", "run", "throw"),
-			AnimSet("bazooka", "idleBreathingCarryBazooka", "runCarryBazooka", "shootBazooka")
-		};
+		foreach (string clip in clips) view.anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+		view.animSet = animSet;
 		view.OnDeathSoundID = "death";
 		view.OnJumpSoundID = "jump";
 		view.deathFx = ExplosionTemplate;
@@ -109,6 +102,21 @@ public static partial class Scenes
 		capsule.height = 2;
 		capsule.radius = 0.5f;
 		go.Add<Rigidbody>();
+		return view;
+	}
+
+	static GameObject Player()
+	{
+		var go = new GameObject("Player") { tag = "Player", layer = Build.PlayerLayer };
+		go.Add<PlayerController>().defaultWeapon = "none";
+		var human = ScriptableObject.CreateInstance<CharacterAnimSet>();
+		human.characterType = CharacterAnimSet.TYPE_HUMAN;
+		human.setData = new[]
+		{
+			AnimSet("grenade", "idleBreathing", "run", "throw"),
+			AnimSet("bazooka", "idleBreathingCarryBazooka", "runCarryBazooka", "shootBazooka")
+		};
+		Body(go, HumanClips, human);
 
 		Build.Obj("Spine1", go, 0, 0.5f);
 		Weapon(go, "grenade", GrenadeTemplate, 45, 8, 1, "shoot");
@@ -146,7 +154,7 @@ public static partial class Scenes
 
 	static void Level(string name)
 	{
-		bool tutorial = name == "Tutorial";
+		bool tutorial = name == "Tutorial", quick = name == "level2";  // level2: a short run to the exit, nothing in the way
 		new GameObject("LevelRoot").Add<StealLevelRoot>();  // first: its context is the one the player joins
 
 		GameObject camera = Build.Obj("GameCamera", null, 0, 1.5f, -25);
@@ -163,7 +171,7 @@ public static partial class Scenes
 		Solid("WallLeft", -10.5f, 3, 1, 6);
 		Solid("WallRight", 60.5f, 3, 1, 6);
 		Solid("Platform", 29, 1.8f, 4, 0.4f);
-		GameObject exit = Build.Obj("Exit", null, 55, 1);
+		GameObject exit = Build.Obj("Exit", null, quick ? 12 : 55, 1);
 		Build.Box(exit, 1, 2, true);
 		exit.Add<LevelExit>();
 		Loot("Loot1", 3, 1);
@@ -176,12 +184,12 @@ public static partial class Scenes
 		pools.Add<GameObjectPool>();
 		new GameObject("ITweenPrewarmer").Add<ITweenPrewarmer>();
 		new GameObject("LevelGrid").Add<LevelGrid>();
-		if (!tutorial)
+		if (!tutorial && !quick)
 		{
 			Guard();
 			Traps();
 		}
-		else
+		else if (tutorial)
 		{
 			GameObject sign = Build.Obj("Sign", null, 4, 1);
 			Build.Box(sign, 1, 2, true);

@@ -1,6 +1,7 @@
 // Jobs 19 (level exit and score), 20 (end-screen actions), 21 (rate prompt), 22 (ads), 25 (analytics) and the
 // GameScore rules they rest on, driven through the host's scenes.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using steal.game;
@@ -12,31 +13,44 @@ public class ScoreTests : GameTest
 	static LevelScoreSettings Settings { get { return Get<LevelConfig>("LevelConfig").scoreSettings; } }
 	static float Fill(int star) { return Get<UISprite>("star" + star).fillAmount; }
 
-	/// <summary>From the main menu through the pack and level selection into level1 (menu singletons on).</summary>
+	/// <summary>The level, with its player spawned.</summary>
+	static void Play(string scene)
+	{
+		Start(scene);
+		Frames(10);
+	}
+
+	/// <summary>From the main menu through the pack and level selection into level2 (menu singletons on).</summary>
 	static void PlayFromMenu()
 	{
 		Start();
-		Run("frames 20", "click playBtn", "frames 20", "click pack1Btn", "frames 2", "click levelBtn_level1", "frames 40");
+		Run("frames 20", "click playBtn", "frames 20", "click pack1Btn", "frames 2", "click levelBtn_level2", "frames 40");
 		Assert.True(Level.levelStarted);
 	}
 
-	/// <summary>Walks right from the spawnpoint over both loot items ($1000).</summary>
-	static void GrabLoot() { Run("key RightArrow down", "frames 45", "key RightArrow up"); }
+	/// <summary>The walk from the spawnpoint over both loot items ($1000) into level2's exit takes about 2.15 s.</summary>
+	const float Walk = 2.15f;
 
-	/// <summary>Waits until the level has run about `seconds`, then puts the player into the exit trigger.</summary>
-	static void ReachExit(float seconds = 1)
+	/// <summary>Waits until the level has run about `seconds` less the walk, then walks right into the exit.</summary>
+	static void ReachExit(float seconds = 0)
 	{
-		Frames(Math.Max(0, (int)((seconds - Level.levelRuntime) * 30)));
-		Find("Player(Clone)").transform.position = new Vector3(55, 1, 0);
-		for (int i = 0; i < 10 && !Level.levelPassed; i++) Frames(1);
+		Frames(Math.Max(0, (int)((seconds - Walk - Level.levelRuntime) * 30)));
+		Run("key RightArrow down");
+		for (int i = 0; i < 150 && !Level.levelPassed; i++) Frames(1);
+		Run("key RightArrow up");
 		Assert.True(Level.levelPassed);
 	}
 
-	/// <summary>Drops the player into the acid until it dies; waits out the respawn (or game over) delay.</summary>
+	/// <summary>Takes the bazooka, runs into WallLeft and fires at it: the blast kills the player. Waits out the
+	/// respawn (or game over) delay.</summary>
 	static void Die()
 	{
-		Find("Player(Clone)").transform.position = new Vector3(44, 1, 0);
-		for (int i = 0; i < 200 && Find("Player(Clone)").activeSelf; i++) Frames(1);
+		var shoot = Get<TouchButton>("touchShoot");
+		Vector3 p = shoot.cam.WorldToScreenPoint(shoot.boxCollider.bounds.center);
+		Run("send LevelController PickupWeapon bazooka", "key LeftArrow down", "frames 110", "key LeftArrow up",
+			string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y), "frames 2", "touch");
+		for (int i = 0; i < 120 && Find("Player(Clone)").activeSelf; i++) Frames(1);
+		Assert.False(Find("Player(Clone)").activeSelf);
 		Frames(65);
 	}
 
@@ -45,9 +59,7 @@ public class ScoreTests : GameTest
 	[Fact]
 	public void LevelExit_FreezesLevel_ShowsScoreAndStars_SavesHighscore()
 	{
-		Start("level1");
-		Frames(10);
-		GrabLoot();
+		Play("level2");
 		ReachExit(20.3f);
 
 		Assert.Equal(0f, Time.timeScale);
@@ -55,8 +67,8 @@ public class ScoreTests : GameTest
 		Assert.Equal("Well done!", Text("endMessage"));
 		Assert.Equal(new[] { "$1000", "00:20", "$11500", "$12500" }, new[] { "lootLabel", "timeLabel", "bonusLabel", "totalLabel" }.Select(Text));
 		Assert.True(Find("highscoreFlash").activeInHierarchy);
-		Assert.Equal(12500, PlayerPrefs.GetInt("level1:highscore"));
-		Assert.Equal(1, PlayerPrefs.GetInt("level1:stars"));
+		Assert.Equal(12500, PlayerPrefs.GetInt("level2:highscore"));
+		Assert.Equal(1, PlayerPrefs.GetInt("level2:stars"));
 
 		// The star fills in real time while the level stays frozen; only one star is earned.
 		var fills = Enumerable.Range(0, 40).Select(i => { Frames(1); return Fill(1); }).ToList();
@@ -71,10 +83,9 @@ public class ScoreTests : GameTest
 	public void EndScreen_ShareRetryNextAndExit()
 	{
 		PlayFromMenu();
-		GrabLoot();
 		ReachExit(20.3f);
 		Run("click endShare");
-		Assert.True(Logged("putExtra(EXTRA_TEXT, I just robbed $12500 from level1!"));
+		Assert.True(Logged("putExtra(EXTRA_TEXT, I just robbed $12500 from level2!"));
 		Assert.True(Logged("startActivity(android.content.Intent)"));
 
 		Run("click endRetry", "frames 2");
@@ -84,15 +95,16 @@ public class ScoreTests : GameTest
 
 		ReachExit();
 		Run("click endNext", "frames 2");
-		Assert.Equal("level2", Application.loadedLevelName);  // level1 passed, level2 not: the set's next level
+		Assert.Equal("level1", Application.loadedLevelName);  // level2 passed, level1 not: back to the set's first level
 
-		Run("load level3", "frames 5");
+		Run("load level2", "frames 5");
+		PlayerPrefs.SetInt("level_select_page", 1);
 		ReachExit();
 		Run("click endExit", "frames 5");
 		Assert.Equal("levelSelect_1", Application.loadedLevelName);
-		Assert.Equal(1, PlayerPrefs.GetInt("level_select_page"));
-		Assert.Equal(1f, Get<UIPanel>("Page1").alpha);
-		Assert.Equal(0f, Get<UIPanel>("Page0").alpha);
+		Assert.Equal(0, PlayerPrefs.GetInt("level_select_page"));  // level2's page
+		Assert.Equal(1f, Get<UIPanel>("Page0").alpha);
+		Assert.Equal(0f, Get<UIPanel>("Page1").alpha);
 		NoErrors();
 	}
 
@@ -100,14 +112,15 @@ public class ScoreTests : GameTest
 	public void RatePopup_FromFourthStart_YesRatesAndContinuesOnResume_NeverAgain()
 	{
 		PlayFromMenu();
-		Run("load level1", "frames 2", "load level1", "frames 5");
+		PlayerPrefs.SetInt("level1:highscore", 1);  // level1 passed: level2 leads on to the next set
+		Run("load level2", "frames 2", "load level2", "frames 5");
 		Assert.Equal(3, PlayerPrefs.GetInt("level_start_count"));
 		ReachExit();
-		Run("click endNext", "frames 2");
-		Assert.Equal("level2", Application.loadedLevelName);  // third start: no popup
+		Run("click endExit", "frames 5");
+		Assert.Equal("levelSelect_1", Application.loadedLevelName);  // third start: no popup
+		Run("click levelBtn_level2", "frames 40");
 		Assert.Equal(4, PlayerPrefs.GetInt("level_start_count"));
 
-		Frames(5);
 		ReachExit();
 		Run("click endNext", "frames 20");
 		Assert.Equal("level2", Application.loadedLevelName);
@@ -117,13 +130,13 @@ public class ScoreTests : GameTest
 		Assert.True(Logged("UniRate stand-in: the store page would open"));
 		Assert.Equal("level2", Application.loadedLevelName);
 		Run("pause", "resume", "frames 2");
-		Assert.Equal("level3", Application.loadedLevelName);  // set 0 passed: the next set
+		Assert.Equal("level3", Application.loadedLevelName);
 		Assert.Equal(1, PlayerPrefs.GetInt("rated"));
 
-		Frames(5);
+		Run("load level2", "frames 5");
 		ReachExit();
 		Run("click endNext", "frames 2");
-		Assert.Equal("level1", Application.loadedLevelName);  // answered: no popup any more
+		Assert.Equal("level3", Application.loadedLevelName);  // answered: no popup any more
 		NoErrors();
 	}
 
@@ -134,7 +147,7 @@ public class ScoreTests : GameTest
 		ReachExit();
 		Run("click endNext", "frames 2");
 		Assert.True(Logged("blank interstitial shows at Level Complete"));
-		Assert.Equal("level2", Application.loadedLevelName);
+		Assert.Equal("level1", Application.loadedLevelName);
 
 		Run("frames 5", "click pauseBtn", "frames 2", "click pauseExit", "frames 2");
 		Assert.True(Logged("blank interstitial shows at Quit"));
@@ -148,21 +161,19 @@ public class ScoreTests : GameTest
 	[Fact]
 	public void Analytics_LevelEventsReportedWithGAController_WarningWithout()
 	{
-		Start("level1");
-		Frames(10);
+		Play("level2");
 		Die();
-		Assert.True(Logged("GA design event Level:PlayerDead:level1"));
+		Assert.True(Logged("GA design event Level:PlayerDead:level2"));
 		ReachExit(20.3f);
-		Assert.True(Logged("GA design event Level:Passed:level1: 9000"));  // 40 s under par, 2 lives, no loot
+		Assert.True(Logged("GA design event Level:Passed:level2: 10000"));  // $1000 loot, 40 s under par, 2 lives
 		Run("click endShare", "click endRetry", "frames 2");
-		Assert.True(Logged("GA design event Share:Score:level1"));
-		Assert.True(Logged("GA design event Level:Started:level1"));
+		Assert.True(Logged("GA design event Share:Score:level2"));
+		Assert.True(Logged("GA design event Level:Started:level2"));
 		Assert.False(Logged("GA controller NOT found"));
 
-		Start("Tutorial");
-		Frames(10);
+		Play("Tutorial");
 		Assert.True(Logged("[warning] GA controller NOT found"));
-		ReachExit();
+		Die();
 		Assert.False(Logged("GA design event"));
 	}
 
@@ -171,10 +182,8 @@ public class ScoreTests : GameTest
 	[Fact]
 	public void Bonus_OnlySecondsUnderPar_PlusLivesLeft()
 	{
-		Start("level1");
-		Frames(10);
+		Play("level2");
 		Die();  // 2 lives left
-		GrabLoot();
 		Settings.parTime = 5;
 		ReachExit(20.3f);
 		Assert.Equal("$1000", Text("lootLabel"));
@@ -185,18 +194,17 @@ public class ScoreTests : GameTest
 	[Fact]
 	public void Stars_ByThresholds_FilledOneAfterAnother()
 	{
-		Start("level1");
-		Frames(10);
-		Settings.parTime = 0;  // total = 3 lives x 2500 = 7500 every run
-		int[][] thresholds = { new[] { 7501, 7502, 7503 }, new[] { 7500, 7501, 7502 }, new[] { 1, 7500, 7501 }, new[] { 1, 2, 7500 } };
+		Play("level2");
+		Settings.parTime = 0;  // total = 3 lives x 2500, plus the $1000 loot on the first run only
 		for (int stars = 0; stars < 4; stars++)
 		{
 			if (stars > 0) Run("click endRetry", "frames 5");
-			Settings.oneStarThreshold = thresholds[stars][0];
-			Settings.twoStarThreshold = thresholds[stars][1];
-			Settings.threeStarThreshold = thresholds[stars][2];
+			int total = stars == 0 ? 8500 : 7500;
+			Settings.oneStarThreshold = total + 1 - stars;  // star n's threshold: just reached for n = stars
+			Settings.twoStarThreshold = total + 2 - stars;
+			Settings.threeStarThreshold = total + 3 - stars;
 			ReachExit();
-			Assert.Equal("$7500", Text("totalLabel"));
+			Assert.Equal("$" + total, Text("totalLabel"));
 			for (int i = 0; i < 45; i++)
 			{
 				Frames(1);
@@ -210,9 +218,7 @@ public class ScoreTests : GameTest
 	[Fact]
 	public void Highscore_LowerRunLeavesSavedHighscoreAndStars()
 	{
-		Start("level1");
-		Frames(10);
-		GrabLoot();
+		Play("level2");
 		ReachExit(20.3f);
 		Run("click endRetry", "frames 2");
 		Assert.Equal("$12500", Text("highscoreLabel"));
@@ -220,15 +226,14 @@ public class ScoreTests : GameTest
 		ReachExit(20.3f);  // the loot is gone: $11500
 		Assert.Equal("$11500", Text("totalLabel"));
 		Assert.False(Find("highscoreFlash").activeInHierarchy);
-		Assert.Equal(12500, PlayerPrefs.GetInt("level1:highscore"));
-		Assert.Equal(1, PlayerPrefs.GetInt("level1:stars"));
+		Assert.Equal(12500, PlayerPrefs.GetInt("level2:highscore"));
+		Assert.Equal(1, PlayerPrefs.GetInt("level2:stars"));
 	}
 
 	[Fact]
 	public void GameOver_AfterAPassedRun_SharesFailedRobbery()
 	{
-		Start("level1");
-		Frames(10);
+		Play("level2");
 		ReachExit();
 		Run("click endRetry", "frames 2");
 		Die();
@@ -237,7 +242,7 @@ public class ScoreTests : GameTest
 		Assert.Equal("Game Over!", Text("endMessage"));
 		Assert.Equal("$0", Text("totalLabel"));
 		Run("click endShare");
-		Assert.True(Logged("EXTRA_TEXT, Arghh! I tried to rob level1 and failed."));
+		Assert.True(Logged("EXTRA_TEXT, Arghh! I tried to rob level2 and failed."));
 		Assert.False(Logged("I just robbed"));
 	}
 
@@ -245,7 +250,7 @@ public class ScoreTests : GameTest
 	public void RatePopup_NoContinuesAtOnce()
 	{
 		PlayFromMenu();
-		Run("load level1", "frames 2", "load level1", "frames 2", "load level1", "frames 5");
+		Run("load level2", "frames 2", "load level2", "frames 2", "load level2", "frames 5");
 		ReachExit();
 		Run("click endExit", "frames 20", "click rateNo", "frames 20");
 		Assert.Equal("levelSelect_1", Application.loadedLevelName);
@@ -259,10 +264,10 @@ public class ScoreTests : GameTest
 		AndroidInAppPurchaseManager.instance.inventory.AddPurchasedForTest("remove_ads");
 		Run("frames 20", "click unlockFullGameBtn", "frames 5");
 		Assert.False(Find("unlockFullGameBtn").activeSelf);
-		Run("click playBtn", "frames 20", "click pack1Btn", "frames 2", "click levelBtn_level1", "frames 40");
+		Run("click playBtn", "frames 20", "click pack1Btn", "frames 2", "click levelBtn_level2", "frames 40");
 		ReachExit();
 		Run("click endNext", "frames 2");
-		Assert.Equal("level2", Application.loadedLevelName);
+		Assert.Equal("level1", Application.loadedLevelName);
 		Run("frames 5", "click pauseBtn", "frames 2", "click pauseExit", "frames 2");
 		Assert.Equal("levelSelect_1", Application.loadedLevelName);
 		Assert.False(Logged("blank interstitial"));
