@@ -93,8 +93,7 @@ public static class Host
 		if (s == null) return null;
 		if (s.StartsWith("@")) return Need(new[] { s.Substring(1) }, 0).transform;
 		string[] p = s.Split(',');
-		float v;
-		if (p.Length == 3 && p.All(x => float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out v)))
+		if (p.Length == 3 && p.All(x => float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
 			return new Vector3(F(p[0]), F(p[1]), F(p[2]));
 		return s;
 	}

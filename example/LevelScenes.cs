@@ -15,8 +15,7 @@ using steal.weapon;
 public static partial class Scenes
 {
 	/// <summary>The level prefabs: templates outside the scene; Instantiate makes live copies.</summary>
-	static GameObject PlayerTemplate, GrenadeTemplate, RocketTemplate, ExplosionTemplate;
-	static GameObject LootTemplate;
+	static GameObject PlayerTemplate, GrenadeTemplate, RocketTemplate, ExplosionTemplate, LootTemplate;
 
 	static readonly string[] HumanClips =
 		{ "idleBreathing", "run", "jumpUp", "falling", "jumpLand", "throw", "idleBreathingCarryBazooka", "runCarryBazooka", "shootBazooka" };
@@ -295,9 +294,6 @@ public static partial class Scenes
 
 	static TouchController.TouchButtonDesc TouchBtn(string name, GameObject anchor, TouchController.TouchKey key, Vector3 pos)
 	{
-		GameObject go = Build.Obj(name, anchor, pos.x, pos.y, pos.z);
-		go.Add<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
-		Build.Sprite(name + "Sprite", go);
-		return new TouchController.TouchButtonDesc { name = key, button = go.Add<TouchButton>() };
+		return new TouchController.TouchButtonDesc { name = key, button = TouchSpot(name, anchor, pos).Add<TouchButton>() };
 	}
 }

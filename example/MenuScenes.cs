@@ -189,20 +189,21 @@ public static partial class Scenes
 
 		// The touch-button layout the level HUD shares (see HOST.md).
 		GameObject anchor = Build.Obj("Anchor", root, 0.8f, -1.2f);
-		view.jumpBtn = Editable("jumpBtn", anchor, EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS);
-		view.shootBtn = Editable("shootBtn", anchor, EditControlsView.SHOOT_BTN_DEFAULT_WORLDPOS);
-		view.leftBtn = Editable("leftBtn", anchor, EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS);
-		view.rightBtn = Editable("rightBtn", anchor, EditControlsView.RIGHT_BTN_DEFAULT_WORLDPOS);
+		view.jumpBtn = TouchSpot("jumpBtn", anchor, EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
+		view.shootBtn = TouchSpot("shootBtn", anchor, EditControlsView.SHOOT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
+		view.leftBtn = TouchSpot("leftBtn", anchor, EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
+		view.rightBtn = TouchSpot("rightBtn", anchor, EditControlsView.RIGHT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
 
 		view.backToMenuBtn = Build.Button("backToMenuBtn", root, -1.2f, 0.85f);
 		view.resetControlsBtn = Build.Button("resetControlsBtn", root, 1.2f, 0.85f);
 	}
 
-	static EditableButton Editable(string name, GameObject anchor, Vector3 pos)
+	/// <summary>A touch button (layout: HOST.md) as EditControls and the HUD share it.</summary>
+	static GameObject TouchSpot(string name, GameObject anchor, Vector3 pos)
 	{
 		GameObject go = Build.Obj(name, anchor, pos.x, pos.y, pos.z);
 		go.Add<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
 		Build.Sprite(name + "Sprite", go);
-		return go.Add<EditableButton>();
+		return go;
 	}
 }

@@ -23,7 +23,7 @@ namespace Holoville.HOTween
 		readonly LoopType _loopType;
 		float _time;
 
-		internal Tweener(Transform target, Vector3 to, float duration, int loops, LoopType loopType, bool autoPlay)
+		internal Tweener(Transform target, Vector3 to, float duration, int loops, LoopType loopType)
 		{
 			this.target = target;
 			_from = target.position;
@@ -31,7 +31,6 @@ namespace Holoville.HOTween
 			_duration = duration;
 			_loops = loops;
 			_loopType = loopType;
-			isPaused = !autoPlay;
 			HOTween.Add(this);
 		}
 
@@ -69,13 +68,8 @@ namespace Holoville.HOTween
 		static readonly List<Tweener> _tweens = new List<Tweener>();
 		static HOTweenDriver _driver;
 
-		/// <summary>Kills every tween (they no longer advance); returns how many.</summary>
-		public static int Kill()
-		{
-			int count = _tweens.Count;
-			_tweens.Clear();
-			return count;
-		}
+		/// <summary>Kills every tween (they no longer advance).</summary>
+		public static void Kill() { _tweens.Clear(); }
 
 		internal static void Add(Tweener tweener)
 		{
@@ -104,19 +98,15 @@ namespace Holoville.HOTween
 
 namespace Holoville.HOTween.Core
 {
-	/// <summary>One tween as set up in the editor: move target (the component's own transform when unset) to `to`.</summary>
+	/// <summary>One tween as set up in the editor: move the component's transform to `to`, playing at once.</summary>
 	[System.Serializable]
 	public class HOTweenData
 	{
-		public Transform target;
 		public Vector3 to;
 		public float duration = 1f;
 		/// <summary>-1 = forever.</summary>
 		public int loops = 1;
 		public LoopType loopType = LoopType.Restart;
-		public string id = "";
-		public int intId = -1;
-		public bool autoPlay = true;
 	}
 
 	/// <summary>At Start makes one Tweener per data into generatedTweeners, then removes itself if destroyAfterSetup.</summary>
@@ -129,7 +119,7 @@ namespace Holoville.HOTween.Core
 		void Start()
 		{
 			foreach (HOTweenData d in tweenDatas)
-				generatedTweeners.Add(new Tweener(d.target != null ? d.target : transform, d.to, d.duration, d.loops, d.loopType, d.autoPlay) { id = d.id, intId = d.intId });
+				generatedTweeners.Add(new Tweener(transform, d.to, d.duration, d.loops, d.loopType));
 			if (destroyAfterSetup) Destroy(this);
 		}
 	}

@@ -14,7 +14,7 @@ public static class NGUITools
 		if (go == null) return null;
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
-			T c = t.gameObject.GetComponent<T>();
+			T c = t.GetComponent<T>();
 			if (c != null) return c;
 		}
 		return null;

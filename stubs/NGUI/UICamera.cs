@@ -41,8 +41,8 @@ public class UICamera : MonoBehaviour
 		if (go == null) why = "the object is gone";
 		else if (!InputOn()) why = "UI input is off";
 		else if (!go.activeInHierarchy) why = "the object is inactive";
-		else if (go.GetComponent<Collider>() == null) why = "the object has no collider";
-		else if (!go.GetComponent<Collider>().enabled) why = "its collider is disabled";
+		else if (go.collider == null) why = "the object has no collider";
+		else if (!go.collider.enabled) why = "its collider is disabled";
 		if (why != null) Debug.Log("UICamera: " + what + " on " + (go == null ? "null" : go.name) + " not delivered: " + why);
 		return why == null;
 	}
@@ -54,10 +54,7 @@ public class UICamera : MonoBehaviour
 		return false;
 	}
 
-	static void Send(GameObject go, string message, object arg)
-	{
-		if (go != null) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-	}
+	static void Send(GameObject go, string message, object arg) { go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver); }
 }
 
 /// <summary>Forwards the OnClick its object receives to `onClick`.</summary>

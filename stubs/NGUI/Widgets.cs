@@ -23,11 +23,11 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled }
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+	public enum Type { Simple, Filled }
+	public enum FillDirection { Horizontal }
 
 	public Type type = Type.Simple;
-	public FillDirection fillDirection = FillDirection.Horizontal;
+	public FillDirection fillDirection;
 	[SerializeField] float _fillAmount = 1f;
 	/// <summary>How much of a Filled sprite shows, 0..1.</summary>
 	public float fillAmount { get { return _fillAmount; } set { _fillAmount = Mathf.Clamp01(value); } }

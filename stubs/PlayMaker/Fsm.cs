@@ -2,7 +2,7 @@
 // from the game's calls; no part of the game. The host builds each machine in code as the editor would:
 //   var fsm = go.AddComponent<PlayMakerFSM>().Fsm;
 //   fsm.AddState("patrol", new NavigatorAction { action = NavigatorAction.Action.PatrolWaypoints }, new LOSConeIsVisible { ... });
-//   fsm.AddTransition("patrol", "SEEN", "chase");   // the first state added is the start state unless StartState is set
+//   fsm.AddTransition("patrol", "SEEN", "chase");   // the first state added is the start state
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -27,7 +27,7 @@ public class PlayMakerFSM : MonoBehaviour
 
 namespace HutongGames.PlayMaker
 {
-	/// <summary>Named states, each with its actions and its event -> state transitions, and a start state.</summary>
+	/// <summary>Named states, each with its actions and its event -> state transitions; the first is the start state.</summary>
 	[Serializable]
 	public class Fsm
 	{
@@ -42,8 +42,6 @@ namespace HutongGames.PlayMaker
 		[Serializable]
 		class Transition { public string eventName, toState; }
 
-		/// <summary>The state entered at start and by Reinitialize; AddState sets it to the first state added.</summary>
-		public string StartState;
 		[SerializeField] List<FsmState> states = new List<FsmState>();
 
 		internal PlayMakerFSM owner;
@@ -64,7 +62,6 @@ namespace HutongGames.PlayMaker
 				foreach (FieldInfo f in a.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 					if (Array.IndexOf(Variables, f.FieldType) >= 0 && f.GetValue(a) == null) f.SetValue(a, Activator.CreateInstance(f.FieldType));
 			states.Add(new FsmState { name = name, actions = new List<FsmStateAction>(actions) });
-			if (StartState == null) StartState = name;
 		}
 
 		public void AddTransition(string fromState, string eventName, string toState)
@@ -81,14 +78,10 @@ namespace HutongGames.PlayMaker
 
 		// ---- running ----------------------------------------------------------------------------
 
-		internal void Start() { if (_active == null && StartState != null) Enter(Find(StartState)); }
+		internal void Start() { if (_active == null) Reinitialize(); }
 
-		/// <summary>Back to the start state: the current state is exited, the start state entered.</summary>
-		public void Reinitialize()
-		{
-			if (_active != null) Exit();
-			if (StartState != null) Enter(Find(StartState));
-		}
+		/// <summary>Back to the start state (entered again).</summary>
+		public void Reinitialize() { if (states.Count > 0) Enter(states[0]); }
 
 		/// <summary>Follows the current state's transition for the event at once; a null or unknown event does nothing.</summary>
 		public void Event(FsmEvent fsmEvent) { if (fsmEvent != null) Event(fsmEvent.Name); }
@@ -96,16 +89,13 @@ namespace HutongGames.PlayMaker
 		{
 			if (_active == null) return;
 			Transition t = _active.transitions.Find(x => x.eventName == eventName);
-			if (t == null) return;
-			Exit();
-			Enter(Find(t.toState));
+			if (t != null) Enter(Find(t.toState));
 		}
 
-		/// <summary>The owner's GameObject, or the specified one.</summary>
+		/// <summary>The owner's GameObject (no action here is set to another object).</summary>
 		public GameObject GetOwnerDefaultTarget(FsmOwnerDefault ownerDefault)
 		{
-			if (ownerDefault == null || ownerDefault.OwnerOption == OwnerDefaultOption.UseOwner) return owner.gameObject;
-			return ownerDefault.GameObject.Value;
+			return ownerDefault == null || ownerDefault.OwnerOption == OwnerDefaultOption.UseOwner ? owner.gameObject : ownerDefault.GameObject.Value;
 		}
 
 		void Enter(FsmState state)
@@ -119,13 +109,6 @@ namespace HutongGames.PlayMaker
 				if (_changes != entry) return;
 			}
 			SendFinishedIfDone();
-		}
-
-		void Exit()
-		{
-			FsmState left = _active;
-			_active = null;  // events sent while exiting go nowhere
-			foreach (FsmStateAction a in left.actions) a.OnExit();
 		}
 
 		internal void Update()
@@ -146,19 +129,17 @@ namespace HutongGames.PlayMaker
 		}
 	}
 
-	/// <summary>An action of a state: OnEnter on entry, OnUpdate each frame until it calls Finish(), OnExit on leaving.</summary>
+	/// <summary>An action of a state: OnEnter on entry, then OnUpdate each frame until it calls Finish().</summary>
 	[Serializable]
 	public class FsmStateAction
 	{
 		public Fsm Fsm { get; internal set; }
-		public GameObject Owner { get { return Fsm != null && Fsm.owner != null ? Fsm.owner.gameObject : null; } }
-		public bool Finished { get; internal set; }
+		internal bool Finished;
 
 		/// <summary>Sets the defaults (the editor calls it when the action is added; the host may too).</summary>
 		public virtual void Reset() { }
 		public virtual void OnEnter() { }
 		public virtual void OnUpdate() { }
-		public virtual void OnExit() { }
 		public void Finish() { Finished = true; }
 	}
 }

@@ -12,13 +12,8 @@ namespace HutongGames.PlayMaker
 
 	public enum OwnerDefaultOption { UseOwner, SpecifyGameObject }
 
-	/// <summary>The FSM's own GameObject, or a specified one.</summary>
-	[Serializable]
-	public class FsmOwnerDefault
-	{
-		public OwnerDefaultOption OwnerOption;
-		public FsmGameObject GameObject = new FsmGameObject();
-	}
+	/// <summary>The FSM's own GameObject, or the one specified (Fsm.GetOwnerDefaultTarget).</summary>
+	[Serializable] public class FsmOwnerDefault { public OwnerDefaultOption OwnerOption; public FsmGameObject GameObject = new FsmGameObject(); }
 
 	/// <summary>An event by name; transitions are looked up by it.</summary>
 	[Serializable]
@@ -33,34 +28,29 @@ namespace HutongGames.PlayMaker
 		public FsmEvent(string name) { Name = name; }
 	}
 
-	// Attributes the editor reads; here they only carry their values.
+	// Attributes the editor reads; here they carry nothing.
 	public enum ActionCategory { Math }
-	public enum UIHint { None, Variable }
+	public enum UIHint { Variable }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ActionCategoryAttribute : Attribute
 	{
-		public readonly string Category;
-		public ActionCategoryAttribute(string category) { Category = category; }
-		public ActionCategoryAttribute(ActionCategory category) { Category = category.ToString(); }
+		public ActionCategoryAttribute(string category) { }
+		public ActionCategoryAttribute(ActionCategory category) { }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
-	public sealed class TooltipAttribute : Attribute { public readonly string Text; public TooltipAttribute(string text) { Text = text; } }
+	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string text) { } }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RequiredFieldAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class CheckForComponentAttribute : Attribute { public readonly Type Type; public CheckForComponentAttribute(Type type) { Type = type; } }
+	public sealed class CheckForComponentAttribute : Attribute { public CheckForComponentAttribute(Type type) { } }
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HasFloatSliderAttribute : Attribute
-	{
-		public readonly float MinValue, MaxValue;
-		public HasFloatSliderAttribute(float minValue, float maxValue) { MinValue = minValue; MaxValue = maxValue; }
-	}
+	public sealed class HasFloatSliderAttribute : Attribute { public HasFloatSliderAttribute(float minValue, float maxValue) { } }
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class UIHintAttribute : Attribute { public readonly UIHint Hint; public UIHintAttribute(UIHint hint) { Hint = hint; } }
+	public sealed class UIHintAttribute : Attribute { public UIHintAttribute(UIHint hint) { } }
 }

@@ -8,9 +8,8 @@ using UnionAssets.FLE;
 
 namespace UnionAssets.FLE {
 	public class CEvent {
-		public string name { get; private set; }
 		public object data { get; private set; }
-		public CEvent(string name, object data) { this.name = name; this.data = data; }
+		public CEvent(object data) { this.data = data; }
 	}
 
 	public class EventDispatcherBase {
@@ -28,10 +27,10 @@ namespace UnionAssets.FLE {
 		}
 
 		/// <summary>Calls the listeners registered at this moment (a listener may remove itself).</summary>
-		public void dispatch(string eventName, object data = null) {
+		protected void dispatch(string eventName, object data) {
 			List<Action<CEvent>> list;
 			if (!_listeners.TryGetValue(eventName, out list)) return;
-			CEvent e = new CEvent(eventName, data);
+			CEvent e = new CEvent(data);
 			foreach (Action<CEvent> listener in list.ToArray()) listener(e);
 		}
 	}
@@ -102,15 +101,14 @@ internal class BillingAnswers : MonoBehaviour {
 	}
 }
 
-public enum InAppPurchaseState { Purchased, Restored, Failed, Deferred }
+public enum InAppPurchaseState { Purchased, Restored }
 
 public class IOSStoreKitResponse {
 	public InAppPurchaseState state;
 }
 
 public class IOSInAppPurchaseManager {
-	private static readonly IOSInAppPurchaseManager _instance = new IOSInAppPurchaseManager();
-	public static IOSInAppPurchaseManager instance { get { return _instance; } }
+	public static readonly IOSInAppPurchaseManager instance = new IOSInAppPurchaseManager();
 
 	public void restorePurchases() {
 		Debug.Log("Billing stand-in: restore purchases requested; nothing to restore.");

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace ChartboostSDK {
-	public enum CBImpressionError { Internal, InternetUnavailable, NoAdFound }
+	public enum CBImpressionError { NoAdFound }
 
-	/// <summary>An ad location, equal to any other location of the same name.</summary>
+	/// <summary>An ad location; only the named ones exist, so they compare by reference.</summary>
 	public sealed class CBLocation {
 		public static readonly CBLocation LevelComplete = new CBLocation("Level Complete");
 		public static readonly CBLocation Quit = new CBLocation("Quit");
@@ -16,10 +16,6 @@ namespace ChartboostSDK {
 		private CBLocation(string name) { _name = name; }
 
 		public override string ToString() { return _name; }
-		public override bool Equals(object other) { return other is CBLocation && ((CBLocation)other)._name == _name; }
-		public override int GetHashCode() { return _name.GetHashCode(); }
-		public static bool operator ==(CBLocation a, CBLocation b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
-		public static bool operator !=(CBLocation a, CBLocation b) { return !(a == b); }
 	}
 
 	public static class Chartboost {
@@ -27,11 +23,10 @@ namespace ChartboostSDK {
 		public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
 
 		private static readonly HashSet<CBLocation> _cached = new HashSet<CBLocation>();
-		internal static bool autoCacheAds { get; private set; }
-		internal static bool requestInterstitialsInFirstSession { get; private set; }
 
-		public static void setAutoCacheAds(bool autoCache) { autoCacheAds = autoCache; }
-		public static void setShouldRequestInterstitialsInFirstSession(bool shouldRequest) { requestInterstitialsInFirstSession = shouldRequest; }
+		// The game's caching settings; nothing here depends on them.
+		public static void setAutoCacheAds(bool autoCache) { }
+		public static void setShouldRequestInterstitialsInFirstSession(bool shouldRequest) { }
 
 		public static void cacheInterstitial(CBLocation location) { _cached.Add(location); }
 		public static bool hasInterstitial(CBLocation location) { return _cached.Contains(location); }

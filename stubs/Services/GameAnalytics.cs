@@ -2,10 +2,9 @@
 using UnityEngine;
 
 public static class GA {
-	private static GA_Controller _controller;
 	/// <summary>The GA controller object in the scene (null when there is none); the game uses both names.</summary>
-	public static GA_Controller GA_controller { get { return _controller; } internal set { _controller = value; } }
-	public static GA_Controller _GA_controller { get { return _controller; } }
+	public static GA_Controller GA_controller { get; internal set; }
+	public static GA_Controller _GA_controller { get { return GA_controller; } }
 
 	public static readonly GA_API API = new GA_API();
 }

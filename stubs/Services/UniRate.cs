@@ -2,8 +2,7 @@
 using UnityEngine;
 
 public class UniRate {
-	private static readonly UniRate _instance = new UniRate();
-	public static UniRate Instance { get { return _instance; } }
+	public static readonly UniRate Instance = new UniRate();
 
 	public void RateIfNetworkAvailable() {
 		Debug.Log("UniRate stand-in: the store page would open now to rate the game.");

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		internal readonly string className;
 
@@ -17,9 +17,7 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) { Log(className + "." + methodName + Args(args)); }
 		public T Call<T>(string methodName, params object[] args) { Log(className + "." + methodName + Args(args)); return Answer<T>(methodName, false); }
-		public T Get<T>(string fieldName) { Log(className + "." + fieldName); return Answer<T>(fieldName, false); }
 		public T GetStatic<T>(string fieldName) { Log("static " + className + "." + fieldName); return Answer<T>(fieldName, true); }
-		public void Dispose() { }
 
 		void Log(string what) { Debug.Log(GetType().Name + " " + what); }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
+        public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
         /// <summary>Half width and half height of the view at `depth` along the camera's forward.</summary>
         Vector2 HalfExtents(float depth)
@@ -33,13 +33,6 @@ namespace UnityEngine
             return new Vector3(0.5f + p.x / (2f * half.x), 0.5f + p.y / (2f * half.y), p.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Vector2 half = HalfExtents(position.z);
-            Vector3 p = new Vector3((position.x - 0.5f) * 2f * half.x, (position.y - 0.5f) * 2f * half.y, position.z);
-            return transform.position + transform.rotation * p;
-        }
-
         /// <summary>x, y in pixels from the bottom left; z the distance along forward.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
@@ -47,12 +40,12 @@ namespace UnityEngine
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
+        public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
+            Vector2 half = HalfExtents(position.z);
+            Vector3 p = new Vector3((position.x / pixelWidth - 0.5f) * 2f * half.x, (position.y / pixelHeight - 0.5f) * 2f * half.y, position.z);
+            return transform.position + transform.rotation * p;
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         /// <summary>The six planes bounding the view, normals pointing inward: left, right, bottom, top, near, far.</summary>
         internal Plane[] FrustumPlanes()

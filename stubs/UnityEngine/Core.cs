@@ -28,14 +28,12 @@ namespace UnityEngine
 		static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
 		public static bool operator ==(Object a, Object b) { return IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b); }
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		public static Object Instantiate(Object original) { return World.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)World.Clone(original, null, null); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) World.destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
+		public static void Destroy(Object obj) { if (!IsNull(obj)) World.destroyQueue.Add(obj); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) World.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -46,7 +44,6 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return World.Find(type).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return World.Find(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type) { return FindSceneObjectsOfType(type); }
 		public static Object[] FindSceneObjectsOfType(Type type)
 		{
 			List<Object> found = World.Find(type).ToList();
@@ -67,7 +64,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -107,30 +103,13 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c)); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return World.Tree(this, includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
-		}
 
-		public bool CompareTag(string t) { return tag == t; }
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -145,10 +124,10 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
+		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name) { return World.Objects().FirstOrDefault(g => g.name == name); }
 		public static GameObject FindGameObjectWithTag(string tag) { return World.Objects().FirstOrDefault(g => g.tag == tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return World.Objects().Where(g => g.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -158,23 +137,17 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
+		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public bool CompareTag(string t) { return gameObject.CompareTag(t); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
+		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 		public Collider collider { get { return gameObject.collider; } }
-		public Renderer renderer { get { return gameObject.renderer; } }
-		public Camera camera { get { return gameObject.camera; } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		/// <summary>Called once a frame, after LateUpdate, on engine-side components of active objects.</summary>
 		internal virtual void OnEngineFrame() { }
@@ -202,58 +175,46 @@ namespace UnityEngine
 	{
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { World.invokes.Add(new World.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { World.invokes.RemoveAll(i => i.owner == (object)this); }
-		public void CancelInvoke(string methodName) { World.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return World.invokes.Any(i => i.owner == (object)this && i.method == methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			var co = new Coroutine { owner = this };
-			co.stack.Push(routine);
+			var co = new Coroutine { owner = this, routine = routine };
 			World.routines.Add(co);
 			World.Step(co);
 			return co;
 		}
-		public void StopAllCoroutines() { foreach (Coroutine co in World.routines.Where(r => r.owner == (object)this)) co.done = true; }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(Type type)
+		public static T CreateInstance<T>() where T : ScriptableObject
 		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			var so = (T)Activator.CreateInstance(typeof(T), true);
 			World.InitSerialized(so, 0);
 			return so;
 		}
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		Transform _parent;
-		readonly List<Transform> _children = new List<Transform>();
-		Vector3 _localPosition;
-		Quaternion _localRotation = Quaternion.identity;
-		Vector3 _localScale = Vector3.one;
-
-		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
-		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
+		internal readonly List<Transform> children = new List<Transform>();
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Vector3 position
 		{
-			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
-			set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
+			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }
+			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation
 		{
-			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+			get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+			set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
+		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -261,26 +222,22 @@ namespace UnityEngine
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
-		public int childCount { get { return _children.Count; } }
-		public Transform GetChild(int index) { return _children[index]; }
-		public Transform FindChild(string name) { return Find(name); }
-		public Transform Find(string name) { return _children.FirstOrDefault(c => c.name == name); }
-		public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
-		internal List<Transform> children { get { return _children; } }
+		public int childCount { get { return children.Count; } }
+		public Transform GetChild(int index) { return children[index]; }
+		public Transform FindChild(string name) { return children.FirstOrDefault(c => c.name == name); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
-			if (_parent != null) _parent._children.Remove(this);
+			if (_parent != null) _parent.children.Remove(this);
 			_parent = p;
-			if (p != null) p._children.Add(this);
+			if (p != null) p.children.Add(this);
 			if (!worldPositionStays) return;
 			position = pos;
 			rotation = rot;
 			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-			_localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+			localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
@@ -290,35 +247,29 @@ namespace UnityEngine
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public void Translate(Vector3 translation) { position += rotation * translation; }
-		public void Rotate(Vector3 eulerAngles) { _localRotation = _localRotation * Quaternion.Euler(eulerAngles); }
-		public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition)
+		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+		public void LookAt(Transform target)
 		{
-			Vector3 dir = worldPosition - position;
+			if (target == null) return;
+			Vector3 dir = target.position - position;
 			if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir);
 		}
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class Coroutine : YieldInstruction
+	public sealed class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public sealed class WaitForEndOfFrame { }
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal IEnumerator routine;
 		internal object wait;
 		internal int frame;
 		internal float until;
-		internal bool done;
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { }
 
 	/// <summary>The engine's loop and object registry (internal to the stand-in).</summary>
 	internal static class World
@@ -328,7 +279,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
-		internal static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		internal static int templateDepth;
@@ -474,11 +425,10 @@ namespace UnityEngine
 			{
 				if (!invokes.Contains(inv)) continue;
 				if (inv.rate > 0) inv.due += inv.rate; else invokes.Remove(inv);
-				if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
 				if (!Call(inv.owner, inv.method)) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
 			}
 			foreach (Coroutine co in routines.ToArray())
-				if (!co.done && !(co.wait is WaitForEndOfFrame) && Ready(co)) Step(co);
+				if (!(co.wait is WaitForEndOfFrame) && Ready(co)) Step(co);
 			Broadcast("LateUpdate");
 			foreach (Component c in Active())
 				if (!c.destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled)) c.OnEngineFrame();
@@ -486,43 +436,26 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
-		static bool Ready(Coroutine co)
-		{
-			if (co.wait is WaitForSeconds) return Time.time >= co.until;
-			if (co.wait is Coroutine) return ((Coroutine)co.wait).done;
-			return Time.frameCount > co.frame;
-		}
+		/// <summary>WaitForSeconds waits in scaled time; anything else yielded (null) waits a frame.</summary>
+		static bool Ready(Coroutine co) { return co.wait is WaitForSeconds ? Time.time >= co.until : Time.frameCount > co.frame; }
 
-		/// <summary>Runs a coroutine to its next yield; nested enumerators run inside it.</summary>
+		/// <summary>Runs a coroutine to its next yield; it ends with its routine, its object or an exception.</summary>
 		internal static void Step(Coroutine co)
 		{
-			while (!co.done)
-			{
-				if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; break; }
-				IEnumerator top = co.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); co.done = true; break; }
-				if (!more)
-				{
-					co.stack.Pop();
-					if (co.stack.Count == 0) co.done = true;
-					continue;
-				}
-				object y = top.Current;
-				if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
-				co.wait = y;
-				co.frame = Time.frameCount;
-				if (y is WaitForSeconds) co.until = Time.time + ((WaitForSeconds)y).seconds;
-				break;
-			}
-			if (co.done) routines.Remove(co);
+			bool more = false;
+			if (!co.owner.destroyed && co.owner.gameObject.activeInHierarchy)
+				try { more = co.routine.MoveNext(); }
+				catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
+			if (!more) { routines.Remove(co); return; }
+			co.wait = co.routine.Current;
+			co.frame = Time.frameCount;
+			if (co.wait is WaitForSeconds) co.until = Time.time + ((WaitForSeconds)co.wait).seconds;
 		}
 
 		static void EndOfFrame()
 		{
 			foreach (Coroutine co in routines.ToArray())
-				if (!co.done && co.wait is WaitForEndOfFrame) Step(co);
+				if (co.wait is WaitForEndOfFrame) Step(co);
 			DestroyDue();
 			if (pendingLoad != null)
 			{
@@ -535,8 +468,9 @@ namespace UnityEngine
 
 		static void DestroyDue()
 		{
-			foreach (KeyValuePair<Object, float> d in destroyQueue.ToArray())
-				if (d.Value <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
+			Object[] due = destroyQueue.ToArray();
+			destroyQueue.Clear();
+			foreach (Object obj in due) DestroyNow(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -547,7 +481,6 @@ namespace UnityEngine
 			if (c is Transform) go = c.gameObject;
 			if (go != null)
 			{
-				if (go.destroyed) return;
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component comp in go.components.ToArray()) if (!(comp is Transform)) DestroyNow(comp);
 				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
@@ -654,8 +587,6 @@ namespace UnityEngine
 				|| (t.IsValueType && IsEngineType(t)) || (t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t));
 		}
 
-		static bool IsPlainClass(Type t) { return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)); }
-
 		/// <summary>Like the engine's serializer: serialized class fields and arrays/lists are never null.</summary>
 		internal static void InitSerialized(object target, int depth)
 		{
@@ -667,7 +598,7 @@ namespace UnityEngine
 				else
 				{
 					object v = Activator.CreateInstance(f.FieldType, true);
-					if (IsPlainClass(f.FieldType)) InitSerialized(v, depth + 1);
+					InitSerialized(v, depth + 1);
 					f.SetValue(target, v);
 				}
 			}
@@ -678,7 +609,7 @@ namespace UnityEngine
 			bool engine = IsEngineType(from.GetType());
 			foreach (FieldInfo f in Fields(from.GetType()))
 			{
-				if (engine) { if (!f.IsStatic) f.SetValue(to, Remap(f.GetValue(from), map)); }
+				if (engine) f.SetValue(to, Remap(f.GetValue(from), map));
 				else if (Serialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map));
 			}
 			if (engine && to is Component) ((Component)to).OnCloned((Component)from);
@@ -756,7 +687,6 @@ namespace UnityEngine
 		}
 
 		public static void LoadScene(string name) { World.Load(name); }
-		public static void Frame() { World.Frame(); }
 		public static void Frames(int count) { for (int i = 0; i < count && !quitRequested; i++) World.Frame(); }
 
 		public static void PauseApplication(bool paused)
@@ -774,9 +704,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Application.Reset();
-			Screen.SetResolution(800, 480, true);
 			AudioListener.volume = 1f;
-			AudioListener.pause = false;
 			Random.seed = 1;
 			PlayerPrefs.Reload();
 		}
@@ -796,9 +724,7 @@ namespace UnityEngine
 		static float _deltaTime;
 
 		public static float time { get { return (float)timeD; } }
-		public static float fixedTime { get { return (float)fixedTimeD; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : _deltaTime; } }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static float realtimeSinceStartup { get { return (float)realD; } }
@@ -808,7 +734,6 @@ namespace UnityEngine
 		{
 			frameCount++;
 			realD += Engine.frameDelta;
-			unscaledDeltaTime = Engine.frameDelta;
 			_deltaTime = Engine.frameDelta * timeScale;
 			timeD += _deltaTime;
 		}
@@ -825,26 +750,16 @@ namespace UnityEngine
 		Mouse0, Mouse1
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-	public struct Touch
-	{
-		public int fingerId;
-		public Vector2 position;
-		public Vector2 deltaPosition;
-		public TouchPhase phase;
-	}
+	public struct Touch { public Vector2 position; }
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> _host = new HashSet<KeyCode>();
 		static HashSet<KeyCode> _now = new HashSet<KeyCode>(), _before = new HashSet<KeyCode>();
-		static Vector2[] _hostTouches = new Vector2[0];
-		static Touch[] _touches = new Touch[0];
+		static Vector2[] _hostTouches = new Vector2[0], _touches = new Vector2[0];
 		static bool _reset;
 
 		public static bool multiTouchEnabled = true;
-		public static Vector3 mousePosition;
 
 		/// <summary>Host: a key goes down or up; the game sees it from the next frame.</summary>
 		public static void SetKey(KeyCode key, bool down) { if (down) _host.Add(key); else _host.Remove(key); }
@@ -856,13 +771,10 @@ namespace UnityEngine
 			_before = _now;
 			_now = new HashSet<KeyCode>(_host);
 			_reset = false;
-			var touches = new Touch[_hostTouches.Length];
-			for (int i = 0; i < touches.Length; i++)
-				touches[i] = new Touch { fingerId = i, position = _hostTouches[i], phase = i < _touches.Length ? TouchPhase.Stationary : TouchPhase.Began };
-			_touches = touches;
+			_touches = _hostTouches;
 		}
 
-		internal static void Reset() { _host.Clear(); _now.Clear(); _before.Clear(); _hostTouches = new Vector2[0]; _touches = new Touch[0]; }
+		internal static void Reset() { _host.Clear(); _now.Clear(); _before.Clear(); _hostTouches = _touches = new Vector2[0]; }
 
 		public static bool GetKey(KeyCode key) { return !_reset && _now.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return !_reset && _now.Contains(key) && !_before.Contains(key); }
@@ -873,7 +785,6 @@ namespace UnityEngine
 			switch (name)
 			{
 				case "Horizontal": return new[] { KeyCode.LeftArrow, KeyCode.RightArrow, KeyCode.A, KeyCode.D };
-				case "Vertical": return new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.W, KeyCode.S };
 				case "Jump": return new[] { KeyCode.Space };
 				default: throw new ArgumentException("Input Button " + name + " is not setup.");
 			}
@@ -884,27 +795,24 @@ namespace UnityEngine
 			KeyCode[] k = Keys(axisName);
 			return (GetKey(k[1]) || GetKey(k[3]) ? 1f : 0f) - (GetKey(k[0]) || GetKey(k[2]) ? 1f : 0f);
 		}
-		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
-		public static bool GetButton(string buttonName) { return Keys(buttonName).Any(GetKey); }
 		public static bool GetButtonDown(string buttonName) { return Keys(buttonName).Any(GetKeyDown); }
 		public static bool GetButtonUp(string buttonName) { return Keys(buttonName).Any(GetKeyUp); }
 		public static void ResetInputAxes() { _reset = true; }
 
 		public static int touchCount { get { return _touches.Length; } }
-		public static Touch GetTouch(int index) { return _touches[index]; }
+		public static Touch GetTouch(int index) { return new Touch { position = _touches[index] }; }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+	public enum ScreenOrientation { LandscapeLeft, LandscapeRight }
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 800;
-		public static int height { get; private set; } = 480;
+		public static int width { get; } = 800;
+		public static int height { get; } = 480;
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, WP8Player }
+	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, WindowsEditor, Android }
 
 	public static class Application
 	{
@@ -912,7 +820,6 @@ namespace UnityEngine
 		/// <summary>True by default: the game then reads the keyboard; the host may play a device instead.</summary>
 		public static bool isEditor = true;
 		public static RuntimePlatform platform = RuntimePlatform.WindowsEditor;
-		public static bool isPlaying { get { return true; } }
 
 		public static void LoadLevel(string name)
 		{
@@ -946,12 +853,9 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Write(Convert.ToString(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Write("[warning] " + message); }
 		public static void LogError(object message) { Engine.Write("[error] " + message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class SystemInfo
@@ -1016,7 +920,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()

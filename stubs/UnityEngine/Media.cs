@@ -9,20 +9,17 @@ namespace UnityEngine
 {
 	// ---- audio -------------------------------------------------------------------------------------
 
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic, Linear }
 
 	public sealed class AudioClip : Object
 	{
 		AudioClip() { }
-		public int samples { get; private set; }
-		public int channels { get; private set; }
-		public int frequency { get; private set; }
 		/// <summary>Seconds: samples / frequency.</summary>
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+		public float length { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 		}
 	}
 
@@ -32,8 +29,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool mute, loop;
-		// 3D settings and playOnAwake: stored only.
-		public bool playOnAwake = true;
+		// 3D settings: stored only.
 		public float dopplerLevel = 1f;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 		public float minDistance = 1f, maxDistance = 500f;
@@ -65,29 +61,24 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
-		/// <summary>Stored only.</summary>
-		public static bool pause;
 	}
 
 	// ---- legacy animation --------------------------------------------------------------------------
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum AnimationBlendMode { Blend, Additive }
-	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
+	public enum PlayMode { StopSameLayer }
+	public enum AnimationBlendMode { Blend }
+	public enum AnimationCullingType { BasedOnClipBounds }
 
 	public sealed class AnimationClip : Object
 	{
 		/// <summary>Seconds; set by the host (the stand-in has no curves to measure).</summary>
 		public float length;
-		public WrapMode wrapMode;
 	}
 
 	public sealed class AnimationState
 	{
-		internal List<KeyValuePair<Transform, bool>> mixingTransforms = new List<KeyValuePair<Transform, bool>>();
-
-		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; wrapMode = clip != null ? clip.wrapMode : WrapMode.Default; }
+		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; }
 
 		public string name;
 		public AnimationClip clip { get; private set; }
@@ -97,28 +88,22 @@ namespace UnityEngine
 		public float speed = 1f;
 		public bool enabled;
 		public float time;
-		public float weight;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
-		public void AddMixingTransform(Transform mix, bool recursive = true) { mixingTransforms.Add(new KeyValuePair<Transform, bool>(mix, recursive)); }
+		/// <summary>Nothing is posed, so there is nothing to mix.</summary>
+		public void AddMixingTransform(Transform mix, bool recursive = true) { }
 
-		internal void Stop() { enabled = false; time = 0f; weight = 0f; }
+		internal void Stop() { enabled = false; time = 0f; }
 
-		/// <summary>Loop/PingPong wrap; ClampForever runs past the end; Once/Clamp (and Default) stop at the end.</summary>
-		internal void Advance(float dt, WrapMode fallback)
+		/// <summary>Loop wraps; ClampForever runs past the end; Once (and Default) stop at the end.</summary>
+		internal void Advance(float dt)
 		{
 			time += dt * speed;
-			WrapMode mode = wrapMode != WrapMode.Default ? wrapMode : fallback;
-			if (mode == WrapMode.Loop || mode == WrapMode.PingPong) { if (length > 0f) time -= length * Mathf.FloorToInt(time / length); }
-			else if (mode != WrapMode.ClampForever && time >= length) Stop();
+			if (wrapMode == WrapMode.Loop) { if (length > 0f) time -= length * Mathf.FloorToInt(time / length); }
+			else if (wrapMode != WrapMode.ClampForever && time >= length) Stop();
 		}
 
-		internal AnimationState Copy()
-		{
-			var copy = (AnimationState)MemberwiseClone();
-			copy.mixingTransforms = new List<KeyValuePair<Transform, bool>>(mixingTransforms);
-			return copy;
-		}
+		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 	}
 
 	/// <summary>Legacy animation component: named states that advance each frame; nothing is posed.</summary>
@@ -126,7 +111,6 @@ namespace UnityEngine
 	{
 		List<AnimationState> _states = new List<AnimationState>();
 
-		public WrapMode wrapMode;
 		public bool animatePhysics;
 		public AnimationCullingType cullingType;
 
@@ -139,7 +123,7 @@ namespace UnityEngine
 			_states.Add(new AnimationState(clip, newName));
 		}
 
-		/// <summary>The state plays from time 0 at full weight at once (no blending is computed).</summary>
+		/// <summary>The state plays from time 0 at once (no blending is computed).</summary>
 		public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
 		{
 			AnimationState state = this[animation];
@@ -149,10 +133,9 @@ namespace UnityEngine
 				return;
 			}
 			foreach (AnimationState s in _states)
-				if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer)) s.Stop();
+				if (s != state && s.layer == state.layer) s.Stop();
 			state.enabled = true;
 			state.time = 0f;
-			state.weight = 1f;
 		}
 
 		public void Stop() { foreach (AnimationState s in _states) s.Stop(); }
@@ -160,7 +143,7 @@ namespace UnityEngine
 		internal override void OnEngineFrame()
 		{
 			foreach (AnimationState s in _states)
-				if (s.enabled) s.Advance(Time.deltaTime, wrapMode);
+				if (s.enabled) s.Advance(Time.deltaTime);
 		}
 
 		internal override void OnCloned(Component source) { _states = _states.Select(s => s.Copy()).ToList(); }
@@ -169,14 +152,13 @@ namespace UnityEngine
 	// ---- particles ---------------------------------------------------------------------------------
 
 	/// <summary>
-	/// Emits nothing; plays for `duration` seconds of game time (unless `loop`). With playOnAwake it is
-	/// playing from creation (an instantiated copy starts afresh).
+	/// Emits nothing; plays for `duration` seconds of game time. With playOnAwake it is playing from
+	/// creation (an instantiated copy starts afresh).
 	/// </summary>
 	public sealed class ParticleSystem : Component
 	{
 		/// <summary>Seconds; set by the host (read-only in the engine).</summary>
 		public float duration = 1f;
-		public bool loop;
 		public bool playOnAwake = true;
 		public bool enableEmission = true;
 
@@ -217,8 +199,7 @@ namespace UnityEngine
 		void Advance(float dt)
 		{
 			_time += dt;
-			if (loop) { if (duration > 0f) _time -= duration * Mathf.FloorToInt(_time / duration); }
-			else if (_time >= duration) _playing = false;
+			if (_time >= duration) _playing = false;
 		}
 
 		internal override void OnEngineFrame()
@@ -232,10 +213,7 @@ namespace UnityEngine
 
 	// ---- rendering (nothing is drawn) ----------------------------------------------------------------
 
-	public sealed class Material : Object
-	{
-		public Color color = Color.white;
-	}
+	public sealed class Material : Object { }
 
 	public class Renderer : Component
 	{
@@ -245,17 +223,16 @@ namespace UnityEngine
 
 	public sealed class MeshRenderer : Renderer { }
 
-	/// <summary>Keeps its widths, colours and vertices for the host to read.</summary>
+	/// <summary>Keeps its vertices for the host to read (widths and colours: nothing reads them).</summary>
 	public sealed class LineRenderer : Renderer
 	{
 		Vector3[] _positions = new Vector3[0];
 
 		public bool useWorldSpace = true;
-		public float startWidth { get; private set; } = 1f;
-		public float endWidth { get; private set; } = 1f;
-		public Color startColor { get; private set; } = Color.white;
-		public Color endColor { get; private set; } = Color.white;
 		public int positionCount { get { return _positions.Length; } }
+
+		public float startWidth, endWidth;
+		public Color startColor, endColor;
 
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
@@ -270,14 +247,11 @@ namespace UnityEngine
 		internal override void OnCloned(Component source) { _positions = (Vector3[])_positions.Clone(); }
 	}
 
+	/// <summary>Nothing draws it, so it keeps no pixels.</summary>
 	public sealed class Texture2D : Object
 	{
-		readonly Color[] _pixels;
-		public int width { get; private set; }
-		public int height { get; private set; }
-
-		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && x < width && y >= 0 && y < height) _pixels[y * width + x] = color; }
+		public Texture2D(int width, int height) { }
+		public void SetPixel(int x, int y, Color color) { }
 		public void Apply() { }
 	}
 
@@ -292,7 +266,7 @@ namespace UnityEngine
 	{
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { normal.background = other.normal.background; }
+		public GUIStyle(GUIStyle other) { }
 	}
 
 	public sealed class GUISkin : ScriptableObject

@@ -7,15 +7,24 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force }
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+	public enum CollisionFlags { None = 0, Above = 2, Below = 4 }
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+		/// <summary>The nearest rigidbody on the collider's object or above it.</summary>
+		public Rigidbody attachedRigidbody
+		{
+			get
+			{
+				for (Transform t = transform; t != null; t = t.parent)
+					if (t.gameObject.rigidbody != null) return t.gameObject.rigidbody;
+				return null;
+			}
+		}
 
 		/// <summary>World box: the local box's centre through the transform, its size scaled (never rotated).</summary>
 		public Bounds bounds
@@ -51,38 +60,24 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
-		internal override Vector3 localCenter { get { return center; } }
 		internal override Vector3 localSize { get { return Vector3.one * (2 * radius); } }
 	}
 
 	public class Rigidbody : Component
 	{
-		internal Vector3 acceleration;  // from Force/Acceleration forces, used up by the next step
+		internal Vector3 acceleration;  // from forces (mass 1), used up by the next step
 
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }  // stored only: bodies don't turn
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
-		public float mass { get; set; } = 1f;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: acceleration += force / mass; break;
-				case ForceMode.Acceleration: acceleration += force; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
+		public void AddForce(Vector3 force) { acceleration += force; }
+		public void AddForce(Vector3 force, ForceMode mode) { acceleration += force; }
 	}
 
 	public struct RaycastHit
@@ -91,47 +86,35 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public class Collision
 	{
-		internal Collision(Collider other, Vector3 relativeVelocity) { collider = other; this.relativeVelocity = relativeVelocity; }
-		/// <summary>The other side's collider, and its object, body and transform.</summary>
+		internal Collision(Collider other) { collider = other; }
+		/// <summary>The other side's collider and its object.</summary>
 		public Collider collider { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Transform transform { get { return collider.transform; } }
-		/// <summary>The moving body's velocity relative to the other's at the impact (the same for both sides).</summary>
-		public Vector3 relativeVelocity { get; private set; }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
 		/// <summary>Distance within which boxes count as touching rather than apart or overlapping.</summary>
 		const float Eps = 1e-4f;
 
-		class Pair { public Collider a, b; public Vector3 relativeVelocity; }
-		static Dictionary<long, Pair> _touching = new Dictionary<long, Pair>(), _inside = new Dictionary<long, Pair>();
+		static Dictionary<long, (Collider a, Collider b)> _touching = new Dictionary<long, (Collider a, Collider b)>(),
+			_inside = new Dictionary<long, (Collider a, Collider b)>();
 
 		// ---- queries ---------------------------------------------------------------------------
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, layerMask);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			return Cast(new Bounds(origin, Vector3.zero), direction, maxDistance, layerMask, out hitInfo);
 		}
 
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
+		public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
 		{
 			RaycastHit hit;
 			return Linecast(start, end, out hit, layerMask);
@@ -143,7 +126,7 @@ namespace UnityEngine
 
 		/// <summary>The capsule between the two sphere centres is swept as its bounding box.</summary>
 		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo,
-			float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+			float maxDistance, int layerMask)
 		{
 			var shape = new Bounds();
 			shape.SetMinMax(Vector3.Min(point1, point2) - Vector3.one * radius, Vector3.Max(point1, point2) + Vector3.one * radius);
@@ -151,7 +134,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Colliders whose box reaches into the sphere (the engine also tests bounding volumes here).</summary>
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			return Colliders().Where(c => OnLayers(c, layerMask) && (Clamp(position, c.bounds) - position).sqrMagnitude <= radius * radius).ToArray();
 		}
@@ -229,11 +212,18 @@ namespace UnityEngine
 				rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
 
+		/// <summary>To both sides, each given the other's collider (in a Collision for collision messages).</summary>
+		static void SendBoth((Collider a, Collider b) p, string message, bool collision)
+		{
+			Send(p.a, p.b, message, collision ? new Collision(p.b) : (object)p.b);
+			Send(p.b, p.a, message, collision ? new Collision(p.a) : (object)p.a);
+		}
+
 		/// <summary>Called by the engine after each FixedUpdate.</summary>
 		internal static void Step(float dt)
 		{
 			List<Collider> all = Colliders();
-			var touching = new Dictionary<long, Pair>();
+			var touching = new Dictionary<long, (Collider a, Collider b)>();
 			foreach (Rigidbody body in World.Objects().SelectMany(g => g.components).OfType<Rigidbody>().ToList())
 			{
 				Vector3 v = body.velocity + ((body.useGravity ? gravity : Vector3.zero) + body.acceleration) * dt;
@@ -247,8 +237,7 @@ namespace UnityEngine
 				{
 					float length = move.magnitude, best = length;
 					Vector3 dir = move / length;
-					var hits = new List<KeyValuePair<float, Pair>>();
-					var normals = new List<Vector3>();
+					var hits = new List<(float d, Collider a, Collider b, Vector3 n)>();
 					foreach (Collider mine in own)
 					{
 						Bounds box = mine.bounds;
@@ -257,70 +246,51 @@ namespace UnityEngine
 							float d;
 							Vector3 n;
 							if (!Sweep(box, dir, other.bounds, out d, out n) || d > length) continue;
-							hits.Add(new KeyValuePair<float, Pair>(d, new Pair { a = mine, b = other }));
-							normals.Add(n);
+							hits.Add((d, mine, other, n));
 							best = Math.Min(best, d);
 						}
 					}
 					body.transform.position += dir * best;
 					move = dir * (length - best);
 					if (hits.Count == 0) break;
-					Vector3 before = v;
-					for (int i = 0; i < hits.Count; i++)
+					foreach (var h in hits)
 					{
-						if (hits[i].Key > best + Eps) continue;
-						Pair p = hits[i].Value;
-						Rigidbody otherBody = p.b.attachedRigidbody;
-						p.relativeVelocity = before - (otherBody != null ? otherBody.velocity : Vector3.zero);
-						long key = Key(p.a, p.b);
-						if (!touching.ContainsKey(key)) touching[key] = _touching.ContainsKey(key) ? _touching[key] : p;
-						v -= normals[i] * Math.Min(0f, Vector3.Dot(v, normals[i]));
-						move -= normals[i] * Math.Min(0f, Vector3.Dot(move, normals[i]));
+						if (h.d > best + Eps) continue;
+						touching[Key(h.a, h.b)] = (h.a, h.b);
+						v -= h.n * Math.Min(0f, Vector3.Dot(v, h.n));
+						move -= h.n * Math.Min(0f, Vector3.Dot(move, h.n));
 					}
 				}
 				body.velocity = v;
 			}
 			// Contacts not hit again this step last while the boxes still touch (a body at rest).
-			foreach (KeyValuePair<long, Pair> kv in _touching)
+			foreach (var kv in _touching)
 			{
-				Pair p = kv.Value;
-				if (touching.ContainsKey(kv.Key) || !p.a.alive || !p.b.alive) continue;
-				Bounds grown = p.a.bounds;
+				var (a, b) = kv.Value;
+				if (touching.ContainsKey(kv.Key) || !a.alive || !b.alive) continue;
+				Bounds grown = a.bounds;
 				grown.extents += Vector3.one * Eps;
-				if (grown.Intersects(p.b.bounds)) touching[kv.Key] = p;
+				if (grown.Intersects(b.bounds)) touching[kv.Key] = kv.Value;
 			}
-			foreach (KeyValuePair<long, Pair> kv in touching.ToList())
-				if (!_touching.ContainsKey(kv.Key))
-				{
-					Send(kv.Value.a, kv.Value.b, "OnCollisionEnter", new Collision(kv.Value.b, kv.Value.relativeVelocity));
-					Send(kv.Value.b, kv.Value.a, "OnCollisionEnter", new Collision(kv.Value.a, kv.Value.relativeVelocity));
-				}
+			foreach (var kv in touching)
+				if (!_touching.ContainsKey(kv.Key)) SendBoth(kv.Value, "OnCollisionEnter", true);
 			_touching = touching;
 
 			// Triggers: a trigger and another collider on another object overlap, one of the two with a rigidbody.
 			all = Colliders();
 			Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 			Bounds[] boxes = all.Select(c => c.bounds).ToArray();
-			var inside = new Dictionary<long, Pair>();
+			var inside = new Dictionary<long, (Collider a, Collider b)>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					if (!all[i].isTrigger && !all[j].isTrigger || bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j]
 						|| all[i].gameObject == all[j].gameObject || !Overlap(boxes[i], boxes[j])) continue;
-					inside[Key(all[i], all[j])] = new Pair { a = all[i], b = all[j] };
+					inside[Key(all[i], all[j])] = (all[i], all[j]);
 				}
-			foreach (KeyValuePair<long, Pair> kv in inside)
-			{
-				string message = _inside.ContainsKey(kv.Key) ? "OnTriggerStay" : "OnTriggerEnter";
-				Send(kv.Value.a, kv.Value.b, message, kv.Value.b);
-				Send(kv.Value.b, kv.Value.a, message, kv.Value.a);
-			}
-			foreach (KeyValuePair<long, Pair> kv in _inside)
-				if (!inside.ContainsKey(kv.Key))
-				{
-					Send(kv.Value.a, kv.Value.b, "OnTriggerExit", kv.Value.b);
-					Send(kv.Value.b, kv.Value.a, "OnTriggerExit", kv.Value.a);
-				}
+			foreach (var kv in inside) SendBoth(kv.Value, _inside.ContainsKey(kv.Key) ? "OnTriggerStay" : "OnTriggerEnter", false);
+			foreach (var kv in _inside)
+				if (!inside.ContainsKey(kv.Key)) SendBoth(kv.Value, "OnTriggerExit", false);
 			_inside = inside;
 		}
 

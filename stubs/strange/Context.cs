@@ -1,6 +1,7 @@
 // Small working replacement for StrangeIoC (contexts and commands), written from the game's calls; no part of the game.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
@@ -71,7 +72,6 @@ namespace strange.extensions.context.impl
 			_injector.Bind<IEventDispatcher>().To<EventDispatcher>();
 			mapBindings();
 			live.Add(this);
-			InjectionBinder.live.Add(_injector);
 			if (_autoStartup) Launch();
 		}
 
@@ -83,11 +83,10 @@ namespace strange.extensions.context.impl
 		internal bool isLive { get { return live.Contains(this); } }
 		internal static MVCSContext first { get { return live.Count > 0 ? live[0] : null; } }
 
-		internal void End()
-		{
-			live.Remove(this);
-			InjectionBinder.live.Remove(_injector);
-		}
+		internal void End() { live.Remove(this); }
+
+		/// <summary>The injection binders of the live contexts, earliest started first.</summary>
+		internal static IEnumerable<InjectionBinder> liveBinders { get { return live.Select(c => c._injector); } }
 
 		/// <summary>Injects the view; a view type bound in the mediation binder gets its mediator added to its
 		/// object, injected (with the view bound under its type) and registered.</summary>
@@ -106,12 +105,10 @@ namespace strange.extensions.context.impl
 
 namespace strange.extensions.command.impl
 {
-	public class Command
+	public class EventCommand
 	{
 		public virtual void Execute() { }
 	}
-
-	public class EventCommand : Command { }
 
 	/// <summary>Runs commands on events of the context dispatcher.</summary>
 	public class CommandBinder
@@ -129,26 +126,19 @@ namespace strange.extensions.command.impl
 		readonly object _evt;
 		readonly IEventDispatcher _dispatcher;
 		readonly InjectionBinder _injector;
-		bool _once;
 
 		internal CommandBinding(object evt, IEventDispatcher dispatcher, InjectionBinder injector) { _evt = evt; _dispatcher = dispatcher; _injector = injector; }
 
 		/// <summary>Each dispatch of the event creates a TCommand, injects it and executes it.</summary>
-		public CommandBinding To<TCommand>() where TCommand : Command
+		public CommandBinding To<TCommand>() where TCommand : EventCommand
 		{
-			Action run = null;
-			run = () =>
+			_dispatcher.AddListener(_evt, () =>
 			{
-				if (_once) _dispatcher.RemoveListener(_evt, run);
-				var command = (Command)Activator.CreateInstance(typeof(TCommand), true);
+				var command = (EventCommand)Activator.CreateInstance(typeof(TCommand), true);
 				_injector.Inject(command);
 				command.Execute();
-			};
-			_dispatcher.AddListener(_evt, run);
+			});
 			return this;
 		}
-
-		/// <summary>The commands run on the first dispatch only.</summary>
-		public CommandBinding Once() { _once = true; return this; }
 	}
 }

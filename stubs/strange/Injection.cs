@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 
 /// <summary>Marks a property or field (any visibility) to be filled by the context's injector, optionally by name.</summary>
@@ -74,8 +75,6 @@ namespace strange.extensions.injector.impl
 
 	public class InjectionBinder : IInjectionBinder
 	{
-		/// <summary>Binders of the live contexts, earliest started first: where cross-context bindings are found.</summary>
-		internal static readonly List<InjectionBinder> live = new List<InjectionBinder>();
 		readonly List<InjectionBinding> _bindings = new List<InjectionBinding>();
 
 		public IInjectionBinding Bind<T>()
@@ -94,7 +93,7 @@ namespace strange.extensions.injector.impl
 		public object GetInstance(Type type, object name)
 		{
 			InjectionBinding b = Find(type, name, false)
-				?? live.Where(o => o != this).Select(o => o.Find(type, name, true)).FirstOrDefault(f => f != null);
+				?? MVCSContext.liveBinders.Where(o => o != this).Select(o => o.Find(type, name, true)).FirstOrDefault(f => f != null);
 			if (b == null)
 				throw new InjectionException("No binding for type " + type.FullName + (name == null ? " (unnamed)" : " named " + name));
 			return b.GetInstance();

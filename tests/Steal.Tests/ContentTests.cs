@@ -17,7 +17,6 @@ public class ContentTests : GameTest
 	static Transform Player { get { return Find("Player(Clone)").transform; } }
 	static int PlayerHealth { get { return Get<PlayerController>("Player(Clone)").health.currentHealth; } }
 	static float Fill(string name) { return Get<UISprite>(name).fillAmount; }
-	static void Near(Vector3 want, Vector3 got, float tolerance = 0.01f) { Assert.True((want - got).magnitude < tolerance, "want " + want + ", got " + got); }
 	static float Angle(Quaternion a, Quaternion b) { return 2 * Mathf.Acos(Mathf.Min(1, Mathf.Abs(Quaternion.Dot(a, b)))) * Mathf.Rad2Deg; }
 
 	/// <summary>Damage as an explosion hands it to the object's GameEventListener.</summary>

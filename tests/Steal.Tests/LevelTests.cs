@@ -1,6 +1,5 @@
 // In-level jobs (JOBS.md 8, 9, 12, 13, 14, 17, 18) and the motor and HUD rules they rest on, driven through
 // the host's level scenes.
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,8 +15,6 @@ public class LevelTests : GameTest
 	static GameObject Player { get { return Find("Player(Clone)"); } }
 	static Vector3 Pos { get { return Player.transform.position; } }
 	static PlayerController Ctrl { get { return Player.GetComponent<PlayerController>(); } }
-	static LevelController Level { get { return Get<LevelController>("LevelController"); } }
-	static bool Shown(string name) { return Find(name).activeInHierarchy; }
 	static int Pauses() { return Engine.log.Count(l => l == "OnPause: True"); }
 
 	static void Hold(KeyCode key, int frames)
@@ -34,31 +31,6 @@ public class LevelTests : GameTest
 		for (int i = 0; i < 900 && Pos.x < x; i++) Frames(1);
 		Input.SetKey(KeyCode.RightArrow, false);
 		Frames(10);
-	}
-
-	/// <summary>A "touch" command on the centres of the named HUD touch buttons, as their TouchButtons see them.</summary>
-	static string Touch(params string[] buttons)
-	{
-		string command = "touch";
-		foreach (string name in buttons)
-		{
-			var button = Get<TouchButton>(name);
-			Vector3 p = button.cam.WorldToScreenPoint(button.boxCollider.bounds.center);
-			command += string.Format(CultureInfo.InvariantCulture, " {0} {1}", p.x, p.y);
-		}
-		return command;
-	}
-
-	static void Shoot() { Run(Touch("touchShoot"), "frames 2", "touch", "frames 1"); }
-
-	/// <summary>Takes the weapon, runs into the left wall and fires at it: the blast comes back at the player.</summary>
-	static void Blast(string weapon = "grenade")
-	{
-		Run("send LevelController PickupWeapon " + weapon);
-		Hold(KeyCode.LeftArrow, 110);
-		Shoot();
-		for (int i = 0; i < 120 && Ctrl.health.currentHealth == 100; i++) Frames(1);
-		Frames(2);
 	}
 
 	/// <summary>The horizontal speed over the next frames.</summary>
@@ -222,7 +194,12 @@ public class LevelTests : GameTest
 		Assert.Equal(2, Level.gameScore.lives);
 		Assert.False(Shown("life3"));
 		Assert.True(Shown("life2"));
-		Frames(65);
+		Run("click pauseBtn", "click retryBtn", "frames 1");  // a dead player can neither pause nor retry
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(Shown("PauseMenu"));
+		Assert.False(Player.activeSelf);
+		Assert.Equal(2, Level.gameScore.lives);
+		Frames(64);
 		Assert.True(Player.activeSelf);
 		Assert.Equal(8, Pos.x, 1);
 		Assert.Equal("$500", Text("dollarLabel"));
@@ -237,6 +214,10 @@ public class LevelTests : GameTest
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(Shown("LevelEnd"));
 		Assert.Equal("Game Over!", Text("endMessage"));
+		Run("click pauseBtn");
+		Assert.False(Shown("PauseMenu"));
+		Press(KeyCode.Escape);
+		Assert.Equal("levelSelect_1", Application.loadedLevelName);
 		NoErrors();
 	}
 
@@ -275,6 +256,8 @@ public class LevelTests : GameTest
 
 		Press(KeyCode.Escape);
 		Assert.Equal(0, Time.timeScale);
+		Run("click pauseBtn");
+		Assert.Equal(2, Pauses());  // the button does not pause a paused level again
 		Press(KeyCode.Escape);
 		Assert.Equal(1, Time.timeScale);
 		Run("pause", "resume");
@@ -344,34 +327,6 @@ public class LevelTests : GameTest
 		Run("click pauseBtn");
 		Assert.False(Shown("PauseMenu"));
 		Assert.Equal(0, Pauses());
-		Press(KeyCode.Escape);
-		Assert.Equal("levelSelect_1", Application.loadedLevelName);
-		NoErrors();
-	}
-
-	[Fact]
-	public void PausedOrDeadPlayerIgnoresPauseAndFastRetryAndEscapeLeavesAfterGameOver()
-	{
-		Start("level1");
-		Frames(20);
-		Press(KeyCode.Escape);
-		Run("click pauseBtn");
-		Assert.Equal(1, Pauses());
-		Run("click pauseContinue");
-
-		Blast();
-		Run("click pauseBtn", "click retryBtn", "frames 1");
-		Assert.Equal(1, Time.timeScale);
-		Assert.False(Shown("PauseMenu"));
-		Assert.False(Player.activeSelf);
-		Assert.Equal(2, Level.gameScore.lives);
-		Frames(65);
-		Blast();
-		Frames(65);
-		Blast();
-		Frames(65);
-		Run("click pauseBtn");
-		Assert.False(Shown("PauseMenu"));
 		Press(KeyCode.Escape);
 		Assert.Equal("levelSelect_1", Application.loadedLevelName);
 		NoErrors();

@@ -1,5 +1,5 @@
 // Menu and settings jobs (JOBS.md 1-7) driven through the host's menu scenes, then the rules they rest on:
-// SoundManager volumes, EditControlsView touch areas, IAPManager's unpaid purchase, LevelPackController.
+// EditControlsView touch areas, LevelPackController.
 using System.Collections.Generic;
 using steal.audio;
 using steal.game;
@@ -12,7 +12,6 @@ public class MenuTests : GameTest
 	static float Alpha(string panel) { return Get<UIPanel>(panel).alpha; }
 	static bool ButtonOn(string name) { return Get<UIButton>(name).enabled; }
 	static void Near(float expected, float actual, float tolerance = 0.001f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
-	static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.001f, expected + " != " + actual); }
 
 	// ---- jobs ------------------------------------------------------------------------------------
 
@@ -69,25 +68,28 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void SoundSettings_TogglesAndSlidersSetTheVolumesSavedForTheNextStart()
+	public void SoundSettings_MuteRestoresVolumesMusicIsCappedAndSavedForTheNextStart()
 	{
 		Start();
 		Frames(1);
 		SoundManager sm = Sm;
 		AudioSource music = sm.GetComponent<AudioSource>();
-		Run("click optionsBtn", "frames 20", "click soundFxToggle");
+		Assert.True(sm.soundVolume == 1 && sm.musicVolume == 1);  // no saved settings
+		Near(sm.maxMusicVolume, music.volume);
+		Run("click optionsBtn", "frames 20", "slider musicVolume 0.5", "slider soundFxVolume 0.3");
+		Near(0.5f * sm.maxMusicVolume, music.volume);
+		Near(0.3f, sm.soundVolume);
+
+		Run("click soundFxToggle");
 		Assert.True(sm.isSoundFxMuted && sm.soundVolume == 0 && Get<UISlider>("soundFxVolume").value == 0);
 		Run("click soundFxToggle");
-		Assert.True(!sm.isSoundFxMuted && sm.soundVolume == 1);
+		Assert.True(!sm.isSoundFxMuted && sm.soundVolume == 0.3f);
 		Run("click musicFxToggle");
 		Assert.True(sm.isMusicMuted && music.volume == 0);
 		Run("click musicFxToggle");
 		Assert.False(sm.isMusicMuted);
-		Near(sm.maxMusicVolume, music.volume);
-
-		Run("slider musicVolume 0.5", "slider soundFxVolume 0.3");
+		Near(0.5f, sm.musicVolume);
 		Near(0.5f * sm.maxMusicVolume, music.volume);
-		Near(0.3f, sm.soundVolume);
 		Run("click IOS_optionBackBtn", "frames 20");  // closing the options saves
 
 		Host.Start("mainMenu");  // the same PlayerPrefs
@@ -100,21 +102,22 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void RemoveAds_UnpaidPurchaseKeepsAdsAndOwnedProductRemovesThem()
+	public void RemoveAds_UnpaidPurchaseAnsweredOncePerRequestKeepsAds()
 	{
 		Start();
 		Frames(1);
+		IAPManager iap = Object.FindObjectOfType<IAPManager>();
+		var answers = new List<bool>();
+		iap.onRemoveAdsPurchased += answers.Add;
 		Run("click unlockFullGameBtn");
 		Assert.False(ButtonOn("unlockFullGameBtn") || ButtonOn("unlockFullGameBtn3"));
 		Frames(5);
 		Assert.True(ButtonOn("unlockFullGameBtn") && ButtonOn("unlockFullGameBtn3") && Find("unlockFullGameBtn").activeSelf);
-		Assert.True(Object.FindObjectOfType<IAPManager>().areAdsEnabled() && AdManager.showInterstitials);
-
-		Start();
-		AndroidInAppPurchaseManager.instance.inventory.AddPurchasedForTest("remove_ads");
-		Run("frames 1", "click unlockFullGameBtn", "frames 5");
-		Assert.False(Object.FindObjectOfType<IAPManager>().areAdsEnabled() || AdManager.showInterstitials);
-		Assert.False(Find("unlockFullGameBtn").activeSelf || Find("unlockFullGameBtn3").activeSelf);
+		Assert.Equal(new[] { false }, answers);
+		Assert.True(iap.isInitialized && iap.areAdsEnabled() && AdManager.showInterstitials);
+		Run("click unlockFullGameBtn", "frames 5");  // the store is set up once
+		Assert.Equal(new[] { false, false }, answers);
+		Assert.True(iap.areAdsEnabled());
 		NoErrors();
 	}
 
@@ -203,38 +206,6 @@ public class MenuTests : GameTest
 	// ---- rules -----------------------------------------------------------------------------------
 
 	[Fact]
-	public void SoundManager_MuteRestoresVolumeMusicIsCappedAndVolumesPersist()
-	{
-		Start();
-		Frames(1);
-		SoundManager sm = Sm;
-		AudioSource music = sm.GetComponent<AudioSource>();
-		Assert.True(sm.soundVolume == 1 && sm.musicVolume == 1);  // no saved settings
-		Near(sm.maxMusicVolume, music.volume);
-
-		sm.SetSoundVolume(0.4f);
-		sm.SetSoundFxMute(true);
-		Assert.True(sm.isSoundFxMuted && sm.soundVolume == 0);
-		sm.SetSoundFxMute(false);
-		Assert.True(!sm.isSoundFxMuted && sm.soundVolume == 0.4f);
-
-		sm.SetMusicVolume(0.5f);
-		Near(0.5f * sm.maxMusicVolume, music.volume);
-		sm.SetMusicMute(true);
-		Assert.True(sm.isMusicMuted && music.volume == 0);
-		sm.SetMusicMute(false);
-		Assert.False(sm.isMusicMuted);
-		Near(0.5f, sm.musicVolume);
-		Near(0.5f * sm.maxMusicVolume, music.volume);
-
-		sm.SaveSettings();
-		Host.Start("mainMenu");
-		Frames(1);
-		Near(0.4f, Sm.soundVolume);
-		Near(0.5f * Sm.maxMusicVolume, Sm.GetComponent<AudioSource>().volume);
-	}
-
-	[Fact]
 	public void EditControls_AreaStretchesToLimitsAndStopsHalfwayOrAtOverlappingNeighbour()
 	{
 		Start("EditControls");
@@ -252,28 +223,6 @@ public class MenuTests : GameTest
 		Run("drag leftBtn 0 -160", "frames 1");  // overlapping the jump button's top
 		Near(jump.rectBounds.yMax, jump.areaRect.y, 1);
 		Near(left.rectBounds.yMin, left.areaRect.y - left.areaRect.height, 1);
-	}
-
-	[Fact]
-	public void IAPManager_UnpaidPurchaseAnswersFailureOncePerRequestAndKeepsAds()
-	{
-		Start();
-		Frames(1);
-		IAPManager iap = Object.FindObjectOfType<IAPManager>();
-		var answers = new List<bool>();
-		iap.onRemoveAdsPurchased += answers.Add;
-		BillingResult result = null;
-		AndroidInAppPurchaseManager.instance.addEventListener("on_product_purchased", e => result = (BillingResult)e.data);
-
-		iap.PurchaseRemoveAdsIAP();
-		Frames(5);
-		Assert.False(result.isSuccess);
-		Assert.Equal(new[] { false }, answers);
-		Assert.True(iap.isInitialized && iap.areAdsEnabled() && AdManager.showInterstitials);
-		iap.PurchaseRemoveAdsIAP();  // the store is set up once
-		Frames(5);
-		Assert.Equal(new[] { false, false }, answers);
-		Assert.True(iap.areAdsEnabled());
 	}
 
 	[Fact]

@@ -1,7 +1,6 @@
 // Jobs 19 (level exit and score), 20 (end-screen actions), 21 (rate prompt), 22 (ads), 25 (analytics) and the
 // GameScore rules they rest on, driven through the host's scenes.
 using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using steal.game;
@@ -9,7 +8,6 @@ using Xunit;
 
 public class ScoreTests : GameTest
 {
-	static LevelController Level { get { return Get<LevelController>("LevelController"); } }
 	static LevelScoreSettings Settings { get { return Get<LevelConfig>("LevelConfig").scoreSettings; } }
 	static float Fill(int star) { return Get<UISprite>("star" + star).fillAmount; }
 
@@ -45,11 +43,7 @@ public class ScoreTests : GameTest
 	/// respawn (or game over) delay.</summary>
 	static void Die()
 	{
-		var shoot = Get<TouchButton>("touchShoot");
-		Vector3 p = shoot.cam.WorldToScreenPoint(shoot.boxCollider.bounds.center);
-		Run("send LevelController PickupWeapon bazooka", "key LeftArrow down", "frames 110", "key LeftArrow up",
-			string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y), "frames 2", "touch");
-		for (int i = 0; i < 120 && Find("Player(Clone)").activeSelf; i++) Frames(1);
+		Blast("bazooka");
 		Assert.False(Find("Player(Clone)").activeSelf);
 		Frames(65);
 	}
@@ -63,10 +57,10 @@ public class ScoreTests : GameTest
 		ReachExit(20.3f);
 
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(Find("LevelEnd").activeInHierarchy);
+		Assert.True(Shown("LevelEnd"));
 		Assert.Equal("Well done!", Text("endMessage"));
 		Assert.Equal(new[] { "$1000", "00:20", "$11500", "$12500" }, new[] { "lootLabel", "timeLabel", "bonusLabel", "totalLabel" }.Select(Text));
-		Assert.True(Find("highscoreFlash").activeInHierarchy);
+		Assert.True(Shown("highscoreFlash"));
 		Assert.Equal(12500, PlayerPrefs.GetInt("level2:highscore"));
 		Assert.Equal(1, PlayerPrefs.GetInt("level2:stars"));
 
@@ -89,7 +83,7 @@ public class ScoreTests : GameTest
 		Assert.True(Logged("startActivity(android.content.Intent)"));
 
 		Run("click endRetry", "frames 2");
-		Assert.False(Find("LevelEnd").activeInHierarchy);
+		Assert.False(Shown("LevelEnd"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(Level.levelPassed);
 
@@ -124,7 +118,7 @@ public class ScoreTests : GameTest
 		ReachExit();
 		Run("click endNext", "frames 20");
 		Assert.Equal("level2", Application.loadedLevelName);
-		Assert.False(Find("LevelEnd").activeInHierarchy);
+		Assert.False(Shown("LevelEnd"));
 		Assert.Equal(1f, Get<UIPanel>("RatePopup").alpha);
 		Run("click rateYes", "frames 5");
 		Assert.True(Logged("UniRate stand-in: the store page would open"));
@@ -225,7 +219,7 @@ public class ScoreTests : GameTest
 
 		ReachExit(20.3f);  // the loot is gone: $11500
 		Assert.Equal("$11500", Text("totalLabel"));
-		Assert.False(Find("highscoreFlash").activeInHierarchy);
+		Assert.False(Shown("highscoreFlash"));
 		Assert.Equal(12500, PlayerPrefs.GetInt("level2:highscore"));
 		Assert.Equal(1, PlayerPrefs.GetInt("level2:stars"));
 	}
@@ -258,12 +252,13 @@ public class ScoreTests : GameTest
 	}
 
 	[Fact]
-	public void Ads_NoneOnceRemoveAdsIsOwned()
+	public void RemoveAds_OwnedProductHidesButtonsAndStopsInterstitials()
 	{
 		Start();
 		AndroidInAppPurchaseManager.instance.inventory.AddPurchasedForTest("remove_ads");
 		Run("frames 20", "click unlockFullGameBtn", "frames 5");
-		Assert.False(Find("unlockFullGameBtn").activeSelf);
+		Assert.False(UnityEngine.Object.FindObjectOfType<IAPManager>().areAdsEnabled() || AdManager.showInterstitials);
+		Assert.False(Find("unlockFullGameBtn").activeSelf || Find("unlockFullGameBtn3").activeSelf);
 		Run("click playBtn", "frames 20", "click pack1Btn", "frames 2", "click levelBtn_level2", "frames 40");
 		ReachExit();
 		Run("click endNext", "frames 2");

@@ -37,7 +37,7 @@ namespace steal.gadget
 
 		public void ModifyDamageEvent(DamageEvent evt)
 		{
-			if(isStarted && !isFinished)
+			if(isStarted)
 			{
 				evt.amount *= damageScale;
 			}

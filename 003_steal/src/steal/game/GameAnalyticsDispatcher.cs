@@ -11,37 +11,20 @@ namespace steal.game
 	{
 		public GameAnalyticsDispatcher(IEventDispatcher levelDispatcher, IEventDispatcher contextDispatcher)
 		{
-			levelDispatcher.AddListener(GameEvents.LevelStarted, OnLevelStarted);
-			levelDispatcher.AddListener(GameEvents.PlayerDead, OnPlayerDead);
-			levelDispatcher.AddListener(GameEvents.GameOver, OnGameOver);
-			levelDispatcher.AddListener(GameEvents.LevelPassed, OnLevelPassed);
-			contextDispatcher.AddListener("ShareScore", OnShareScore);
+			levelDispatcher.AddListener(GameEvents.LevelStarted, () => Report("Level:Started"));
+			levelDispatcher.AddListener(GameEvents.PlayerDead, () => Report("Level:PlayerDead"));
+			levelDispatcher.AddListener(GameEvents.GameOver, () => Report("Level:GameOver"));
+			levelDispatcher.AddListener(GameEvents.LevelPassed, (IEvent evt) =>
+			{
+				LevelPassedEvtData data = (LevelPassedEvtData)evt.data;
+				GA.API.Design.NewEvent("Level:Passed:" + Application.loadedLevelName, data.loot + data.bonus);
+			});
+			contextDispatcher.AddListener("ShareScore", () => Report("Share:Score"));
 		}
 
-		void OnLevelStarted()
+		static void Report(string evt)
 		{
-			GA.API.Design.NewEvent("Level:Started:" + Application.loadedLevelName);
-		}
-
-		void OnPlayerDead()
-		{
-			GA.API.Design.NewEvent("Level:PlayerDead:" + Application.loadedLevelName);
-		}
-
-		void OnGameOver()
-		{
-			GA.API.Design.NewEvent("Level:GameOver:" + Application.loadedLevelName);
-		}
-
-		void OnLevelPassed(IEvent evt)
-		{
-			LevelPassedEvtData data = (LevelPassedEvtData)evt.data;
-			GA.API.Design.NewEvent("Level:Passed:" + Application.loadedLevelName, data.loot + data.bonus);
-		}
-
-		void OnShareScore()
-		{
-			GA.API.Design.NewEvent("Share:Score:" + Application.loadedLevelName);
+			GA.API.Design.NewEvent(evt + ":" + Application.loadedLevelName);
 		}
 	}
 }
