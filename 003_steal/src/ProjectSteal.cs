@@ -426,7 +426,7 @@ public class RotateTowardsTarget : FsmStateAction
                 // _changeInAngle holds the total signed turn applied so far, and both limits are
                 // measured from it. OnEnter never resets it, so it carries over between entries.
                 _changeInAngle += dotProduct;
-        		_tr.Rotate(Vector3.forward * dotProduct);
+        		_tr.Rotate(Vector3.forward * dotProduct, Space.World);
             }
         }
         else if(targetLostEvent != null)

@@ -247,7 +247,11 @@ namespace UnityEngine
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
-		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
+		{
+			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulerAngles);
+			else rotation = Quaternion.Euler(eulerAngles) * rotation;
+		}
 		public void LookAt(Transform target)
 		{
 			if (target == null) return;
@@ -267,6 +271,7 @@ namespace UnityEngine
 		internal float until;
 	}
 
+	public enum Space { World, Self }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { }

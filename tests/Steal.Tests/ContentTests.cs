@@ -138,7 +138,6 @@ public class ContentTests : GameTest
 	{
 		Start("level1");
 		Transform mover = Find("Mover").transform, turret = Find("Turret").transform;
-		Quaternion aim = turret.rotation;
 		Frames(60);
 		LineRenderer beam = Get<LineRenderer>("LaserTrap");
 		Assert.Equal(2, beam.positionCount);  // emitter, ground
@@ -162,7 +161,7 @@ public class ContentTests : GameTest
 		Frames(10);
 		Assert.True(mover.position.x > 47.2f);  // and moves again
 
-		Assert.Equal(45, Angle(aim, turret.rotation), 1);  // turned up to its limit
+		Near((Player.position - turret.position).normalized, turret.forward, 0.01f);  // turned toward the player
 		Run("send Turret Spawn 50,4,0", "frames 1");
 		Rigidbody crate = Find("Crate(Clone)").rigidbody;
 		Assert.True(crate.velocity.x < -1);  // thrown forward (-x)
@@ -365,20 +364,21 @@ public class ContentTests : GameTest
 		Start("level1");
 		Transform turret = Find("Turret").transform;
 		Quaternion aim = turret.rotation;
+		Frames(1);  // the player drops in
 		float most = 0;
 		System.Action<float> watch = height =>
 		{
 			for (int i = 0; i < 60; i++)
 			{
-				if (height > 0) Player.position = new Vector3(45, height, 0);  // held up there
+				Player.position = new Vector3(48, height, 0);  // held there
 				Frames(1);
 				most = Mathf.Max(most, Angle(aim, turret.rotation));
 			}
 		};
-		watch(0);  // the player left of and below the turret: counter-clockwise to the limit
-		Assert.Equal(45, turret.eulerAngles.z, 1);
-		watch(9);  // above it: clockwise, past the start to the other limit
-		Assert.Equal(315, turret.eulerAngles.z, 1);
+		watch(1);  // left of and steeply below the turret: counter-clockwise, toward the player, to the limit
+		Near(new Vector3(-0.7071f, -0.7071f, 0), turret.forward, 0.01f);
+		watch(12);  // steeply above it: clockwise, past the start to the other limit
+		Near(new Vector3(-0.7071f, 0.7071f, 0), turret.forward, 0.01f);
 		Assert.InRange(most, 44.9f, 45.01f);
 	}
 

@@ -136,7 +136,9 @@ public class MenuTests : GameTest
 		Start("levelPackSelect");
 		Frames(1);
 		Press(KeyCode.Escape);
+		Frames(5);
 		Assert.Equal("mainMenu", Application.loadedLevelName);
+		Assert.False(Logged("Application.Quit"));  // the menu never sees the release
 
 		Start("levelPackSelect");
 		AndroidInAppPurchaseManager.instance.inventory.AddPurchasedForTest("remove_ads");

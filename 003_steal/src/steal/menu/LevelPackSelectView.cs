@@ -61,7 +61,7 @@ namespace steal.menu {
 		}
 		
 		void Update() {
-			if (Input.GetKey(KeyCode.Escape)) {
+			if (Input.GetKeyUp(KeyCode.Escape)) {
 				OnBackButtonClick(null);
 			}
 		}
