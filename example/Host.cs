@@ -14,10 +14,15 @@ public static class Host
 		"  | slider <name> <0..1> | toggle <name> on|off | pause | resume | send <name> <message> [text|x,y,z|@object]\n" +
 		"  | fsm <name> <event> | show [name] | load <scene> | quit | help";
 
-	/// <summary>A fresh engine with the game's scenes and prefabs, in the given scene.</summary>
-	public static void Start(string scene = "mainMenu")
+	/// <summary>A fresh engine with the game's scenes and prefabs, in the given scene; on a device, as the Android player.</summary>
+	public static void Start(string scene = "mainMenu", bool device = false)
 	{
 		Engine.Reset();
+		if (device)
+		{
+			Application.isEditor = false;
+			Application.platform = RuntimePlatform.Android;
+		}
 		Scenes.Register();
 		Engine.LoadScene(scene);
 	}
@@ -105,13 +110,13 @@ public static class Host
 		return go;
 	}
 
-	/// <summary>The state of a named object: active, position and what its widgets and parts hold.</summary>
+	/// <summary>The state of a named object: active, position, rotation and what its widgets and parts hold.</summary>
 	public static string Show(string name)
 	{
 		GameObject go = Find(name);
 		if (go == null) return "no object named " + name;
 		var sb = new StringBuilder();
-		sb.AppendFormat("{0}: active={1} pos={2}", name, go.activeInHierarchy, go.transform.position);
+		sb.AppendFormat("{0}: active={1} pos={2} rot={3}", name, go.activeInHierarchy, go.transform.position, go.transform.eulerAngles);
 		foreach (Component c in go.GetComponents<Component>())
 		{
 			if (c is UILabel) sb.AppendFormat(" text=\"{0}\"", ((UILabel)c).text);
@@ -121,6 +126,7 @@ public static class Host
 			else if (c is UISlider) sb.AppendFormat(CultureInfo.InvariantCulture, " value={0:0.00}", ((UISlider)c).value);
 			else if (c is UIButton) sb.AppendFormat(" button={0}", ((UIButton)c).enabled ? "enabled" : "disabled");
 			else if (c is Collider) sb.AppendFormat(" collider={0}", ((Collider)c).enabled ? "on" : "off");
+			else if (c is Animation) sb.AppendFormat(" playing={0}", string.Join(",", ((Animation)c).Cast<AnimationState>().Where(s => s.enabled).Select(s => s.name)));
 			else if (c is PlayMakerFSM) sb.AppendFormat(" state={0}", ((PlayMakerFSM)c).Fsm.ActiveStateName);
 			else if (c is AudioSource && ((AudioSource)c).clip != null) sb.AppendFormat(" audio={0}:{1}", ((AudioSource)c).clip.name, ((AudioSource)c).isPlaying ? "playing" : "stopped");
 		}
@@ -130,10 +136,12 @@ public static class Host
 
 public static class Program
 {
-	public static void Main()
+	/// <summary>The argument "device" starts the game as the Android player (touch buttons instead of keys).</summary>
+	public static void Main(string[] args)
 	{
-		Host.Start();
-		Console.WriteLine("Game started in mainMenu. " + Host.Help);
+		bool device = args.Contains("device");
+		Host.Start("mainMenu", device);
+		Console.WriteLine("Game started in mainMenu" + (device ? " as the Android player" : "") + ". " + Host.Help);
 		string line;
 		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
 			Console.WriteLine(Host.Execute(line));

@@ -1,6 +1,6 @@
 // The host's level content (guard, traps) of the level scenes and the prefabs they use, built in code as the
 // scene files and prefabs would hold them: the guard zone (jobs 11, 15), the traps (job 16) and the camera shake
-// hotspot (job 10); layout in notes/HOST.md. No part of the game.
+// hotspot (job 10). No part of the game.
 using UnityEngine;
 using HutongGames.PlayMaker;
 using Holoville.HOTween;

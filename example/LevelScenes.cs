@@ -149,7 +149,7 @@ public static partial class Scenes
 		weapon.OnShootSoundID = shootSound;
 	}
 
-	// ---- the level scenes (order: see PLAN.md section 7) ---------------------------------------------
+	// ---- the level scenes (creation order is Awake and Start order) ---------------------------------
 
 	static void Level(string name)
 	{
@@ -201,7 +201,7 @@ public static partial class Scenes
 
 	static void Solid(string name, float x, float y, float w, float h) { Build.Box(Build.Obj(name, null, x, y), w, h); }
 
-	/// <summary>The HUD: its widgets first, then HUDViewNGUI, then StealHudRoot last (PLAN.md section 7).</summary>
+	/// <summary>The HUD: its widgets first, then HUDViewNGUI (its init uses them), then StealHudRoot last.</summary>
 	static void Hud()
 	{
 		GameObject hud = Build.Obj("HUD", null, 0, 100);
@@ -245,7 +245,7 @@ public static partial class Scenes
 		rate.yesBtn = Build.Button("rateYes", rate.gameObject);
 		rate.noBtn = Build.Button("rateNo", rate.gameObject);
 
-		// The touch buttons as EditControls lays them out (HOST.md).
+		// The touch buttons as EditControls lays them out.
 		GameObject controls = Build.Obj("Controls", hud);
 		var touch = controls.Add<TouchController>();
 		touch.cam = cam;

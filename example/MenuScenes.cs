@@ -187,7 +187,7 @@ public static partial class Scenes
 		var view = root.Add<EditControlsView>();
 		Build.UICam("UICamera", root);
 
-		// The touch-button layout the level HUD shares (see HOST.md).
+		// The touch-button layout the level HUD shares: the game's default positions under one anchor.
 		GameObject anchor = Build.Obj("Anchor", root, 0.8f, -1.2f);
 		view.jumpBtn = TouchSpot("jumpBtn", anchor, EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
 		view.shootBtn = TouchSpot("shootBtn", anchor, EditControlsView.SHOOT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
@@ -198,7 +198,7 @@ public static partial class Scenes
 		view.resetControlsBtn = Build.Button("resetControlsBtn", root, 1.2f, 0.85f);
 	}
 
-	/// <summary>A touch button (layout: HOST.md) as EditControls and the HUD share it.</summary>
+	/// <summary>A touch button as EditControls lays it out.</summary>
 	static GameObject TouchSpot(string name, GameObject anchor, Vector3 pos)
 	{
 		GameObject go = Build.Obj(name, anchor, pos.x, pos.y, pos.z);

@@ -2,6 +2,7 @@
 // gizmos that make no sound and draw nothing, but keep the state the game reads back (an audio source
 // plays for its clip's length in real time, animation states and particle systems advance with the
 // frames); not the engine and no part of the game.
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -107,7 +108,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Legacy animation component: named states that advance each frame; nothing is posed.</summary>
-	public sealed class Animation : Behaviour
+	public sealed class Animation : Behaviour, IEnumerable
 	{
 		List<AnimationState> _states = new List<AnimationState>();
 
@@ -139,6 +140,7 @@ namespace UnityEngine
 		}
 
 		public void Stop() { foreach (AnimationState s in _states) s.Stop(); }
+		public IEnumerator GetEnumerator() { return _states.GetEnumerator(); }
 
 		internal override void OnEngineFrame()
 		{

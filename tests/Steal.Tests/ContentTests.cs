@@ -1,5 +1,5 @@
-// The level's content: camera, animation, guard, traps, sound, pools, PlayMaker math actions and small tools
-// (jobs 10, 11, 15, 16, 23, 24, 26, 27), driven through the host's level1, and the rules they rest on.
+// The level's content: camera, animation, guard, traps, sound, pools, PlayMaker math actions and small tools,
+// driven through the host's level1, and the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using HutongGames.PlayMaker;

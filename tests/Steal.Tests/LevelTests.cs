@@ -1,5 +1,5 @@
-// In-level jobs (JOBS.md 8, 9, 12, 13, 14, 17, 18) and the motor and HUD rules they rest on, driven through
-// the host's level scenes.
+// In-level jobs (level start, player movement, weapons and projectiles, pickups, damage and respawn, tutorial
+// signs, pause) and the motor and HUD rules they rest on, driven through the host's level scenes.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,5 @@
-// Menu and settings jobs (JOBS.md 1-7) driven through the host's menu scenes, then the rules they rest on:
+// Menu and settings jobs (splash, main menu, sound settings, remove ads, level pack select, level selection,
+// edit controls) driven through the host's menu scenes, then the rules they rest on:
 // EditControlsView touch areas, LevelPackController.
 using System.Collections.Generic;
 using steal.audio;

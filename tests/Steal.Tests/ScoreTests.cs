@@ -1,4 +1,4 @@
-// Jobs 19 (level exit and score), 20 (end-screen actions), 21 (rate prompt), 22 (ads), 25 (analytics) and the
+// Jobs: level exit and score, end-screen actions, rate prompt, ads, analytics, and the
 // GameScore rules they rest on, driven through the host's scenes.
 using System;
 using System.Linq;
