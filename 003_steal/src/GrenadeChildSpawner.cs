@@ -67,9 +67,8 @@ public class GrenadeChildSpawner
 
 	void SpreadDown( Transform transform, Quaternion rot )
 	{
-		// The integer division runs before the float add, so for an odd count the offsets are not
-		// centred: with 3 prototypes -3/2 is -1, giving -0.5, 0.5, 1.5, while 4 gives -1.5 to 1.5.
-		float xforce = -spawnObjects.Length / 2 + 0.5f;
+		// Float division keeps the offsets centred: 3 prototypes give -1, 0, 1, and 4 give -1.5 to 1.5.
+		float xforce = -spawnObjects.Length / 2f + 0.5f;
 
 		// instantiate, AddForce then move on to the next prototype
 		for( var i = 0; i < spawnObjects.Length; i++ )
@@ -84,8 +83,8 @@ public class GrenadeChildSpawner
 
 	void SpreadToSides( Transform transform, Quaternion rot )
 	{
-		// Same integer-division offset as SpreadDown, so odd counts lean to the positive side.
-		float xforce = -spawnObjects.Length / 2 + 0.5f;
+		// Same centred offset as SpreadDown.
+		float xforce = -spawnObjects.Length / 2f + 0.5f;
 
 		// instantiate, AddForce then move on to the next prototype
 		for( var i = 0; i < spawnObjects.Length; i++ )
@@ -100,10 +99,9 @@ public class GrenadeChildSpawner
 
 	void Star( Transform transform, Quaternion rot )
 	{
-		// Integer division: 7 prototypes give 51 degrees rather than 51.43, so the last gap is
-		// wider than the rest. A zero length would throw here, but Spawn has already returned by
-		// then.
-		float forceIncrement = 360 / spawnObjects.Length;
+		// Float division, so 7 prototypes give 51.43 degrees and the gaps are even. A zero length
+		// would divide by zero here, but Spawn has already returned by then.
+		float forceIncrement = 360f / spawnObjects.Length;
 		float forceValue = 0f;
 		Vector3[] positions = new Vector3[spawnObjects.Length];
 		for( int i = 0; i < spawnObjects.Length; i++ )
@@ -148,9 +146,8 @@ public class GrenadeChildSpawner
 		// do some Linecasts
 		for( var i = 0; i < spawnObjects.Length; i++ )
 		{
-			// The probe target is half a spread step further right than the real spawn point, so
-			// the check is not symmetric with the placement below.
-			var targetPos = new Vector3( transform.position.x + startPosX * spreadDistance + spreadDistance * 0.5f, transform.position.y, transform.position.z );
+			// The probe target is the spawn point itself.
+			var targetPos = new Vector3( transform.position.x + startPosX * spreadDistance, transform.position.y, transform.position.z );
 
 			// don't spawn if the grenade will be inside a wall
 			useSpawnObject[i] = !Physics.Linecast( transform.position, targetPos, layerMask );
@@ -183,7 +180,7 @@ public class GrenadeChildSpawner
 
 		for( var i = 0; i < spawnObjects.Length; i++ )
 		{
-			// Unlike the horizontal case, the probe point is exactly the spawn point.
+			// As in the horizontal case, the probe point is exactly the spawn point.
 			var targetPos = new Vector3( spawnObjectOffset.x + transform.position.x, spawnObjectOffset.y + transform.position.y + startPosX * spreadDistance, spawnObjectOffset.z + transform.position.z );
 
 			// don't spawn if the grenade will be inside a wall

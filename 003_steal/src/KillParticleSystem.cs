@@ -31,10 +31,8 @@ public class KillParticleSystem : MonoBehaviour
 
 	void Update()
 	{
-		if( _activated )
-		{
-			if( !_ps.isPlaying || (_killTime > 0f && Time.time >= _killTime) )
-				Object.DestroyImmediate( gameObject );
-		}
+		// The timeout kills the object whether or not the end of playback does.
+		if( (_activated && !_ps.isPlaying) || (_killTime > 0f && Time.time >= _killTime) )
+			Object.DestroyImmediate( gameObject );
 	}
 }

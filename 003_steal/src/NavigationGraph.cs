@@ -268,8 +268,8 @@ public class NavigationGraph : MonoBehaviour
 		
 		for(int i=0; i < nodes.Count; ++i)
 		{
-			// G is recomputed from the parent chain on every scan, because improving an ancestor
-			// changes its descendants' G.
+			// G is recomputed from the parent's G on every scan, so an improved parent passes its
+			// new cost on.
 			nodes[i].CalculateG();
 			if (nodes[i].F < best)
 			{
@@ -340,13 +340,15 @@ public class NavigationGraph : MonoBehaviour
 		
 		bounds.SetMinMax(min, max);
 		
-		// Escape nodes are the nodes nearest the two bound corners within 25 units; either one may
-		// be null if none is that close.
+		// Escape nodes are the nodes nearest the two bound corners within 25 units; a corner with
+		// no node that close adds none.
 		PathNode en1 = GetNearestNode(min, 25.0f);
 		PathNode en2 = GetNearestNode(max, 25.0f);
 		
-		_escapeNodes.Add (en1);
-		_escapeNodes.Add (en2);
+		if (en1 != null)
+			_escapeNodes.Add (en1);
+		if (en2 != null)
+			_escapeNodes.Add (en2);
 	}
 	
 	void BuildIntermediateWalkNodes(PathNode a, PathNode b)
@@ -503,11 +505,8 @@ public class PathNode
 			// first we need to check dist of current node to parent
 			G = Mathf.RoundToInt((parent.Position - Position).sqrMagnitude);
 			
-			// now check the distance between parent and our ancestors
-			for(PathNode other = parent; other != null; other = other.parent)
-			{
-				G += other.G;
-			}
+			// the parent's G already holds the cost of the path up to it
+			G += parent.G;
 		}
 	}
 }

@@ -33,6 +33,7 @@ public class ParticleAnimator : MonoBehaviour {
 	public void Clear() {
 		particle.Clear(true);
 		particle.Stop();
+		_isPlaying = false;
 	}
 	
 	public void Play() {

@@ -413,11 +413,13 @@ public class RotateTowardsTarget : FsmStateAction
             // frames are skipped so NaN never reaches _changeInAngle.
             if(float.IsNaN(dotProduct) == false)
             {
-                 // Restrict rotation        
-                if(maxCounterClockwiseRotation < 360 && maxClockwiseRotation < 360)
+                 // Restrict rotation: a limit of 360 or more leaves that side free
+                if(maxCounterClockwiseRotation < 360 || maxClockwiseRotation < 360)
                 {
-                    // Have the npc rotate towards the closest angle to the player
-                    dotProduct = GetAngleDirection(dotProduct);
+                    // Have the npc rotate towards the closest angle to the player; with one side
+                    // free there is no blocked arc to go around
+                    if(maxCounterClockwiseRotation < 360 && maxClockwiseRotation < 360)
+                        dotProduct = GetAngleDirection(dotProduct);
                     dotProduct = RestrictRotation(dotProduct);
                 }
                 // The percent of the max rotation to slow down the turn speed

@@ -21,10 +21,11 @@ public class RatePopupView : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// After Yes opens the store, the flow continues when the app comes back to the foreground.
+	/// After Yes opens the store, the flow continues once, when the app comes back to the foreground.
 	/// </summary>
 	private void OnApplicationPause(bool paused) {
 		if(!paused && _rated && onFinishCallback != null) {
+			_rated = false;
 			onFinishCallback.Invoke();
 		}
 	}

@@ -25,6 +25,8 @@ public class ScoreStarsView : EventView {
 	}
 	
 	public void Clear() {
+		// Also stops a star sequence still waiting out its start delay.
+		StopAllCoroutines();
 		if(_activeTween != null) {
 			Destroy(_activeTween);
 		}

@@ -25,6 +25,9 @@ public class SoundObject : MonoBehaviour
 
     void OnDestroy()
     {
+        // Release destroys an object that has no manager, and then there is nothing to leave.
+        if (soundMgr == null)
+            return;
         soundMgr.OnLevelRestart.RemoveListener(OnLevelRestart);
         soundMgr.OnSoundFxMute.RemoveListener(OnMute);
         soundMgr.OnSoundFxVolumeChanged.RemoveListener(OnVolumeChange);

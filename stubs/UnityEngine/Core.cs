@@ -183,6 +183,7 @@ namespace UnityEngine
 			World.Step(co);
 			return co;
 		}
+		public void StopAllCoroutines() { World.routines.RemoveAll(c => c.owner == this); }
 	}
 
 	public class ScriptableObject : Object

@@ -11,6 +11,7 @@ using steal.audio;
 using steal.character;
 using steal.character.controller;
 using steal.game;
+using steal.levelmechanics;
 
 public class ContentTests : GameTest
 {
@@ -335,6 +336,22 @@ public class ContentTests : GameTest
 		Assert.Same(nav1, graph.GetNearestNode(new Vector3(14, 2.5f, 0), 2));
 		Assert.Same(nav4, graph.GetEscapeNode(new Vector3(15, 1, 0)));
 		Assert.Same(nav1, graph.GetEscapeNode(new Vector3(29, 3, 0)));
+
+		// A walk of seven 1-unit steps (cost 7) beside a detour of two 3.5-unit jumps (cost 24), and a jump
+		// link far off whose padded bounds corner at (68, -2) has no node within 25.
+		var go = new GameObject("TestGraph");
+		go.SetActive(false);
+		var test = go.AddComponent<NavigationGraph>();
+		System.Func<float, float, Transform> point = (x, y) => { var t = new GameObject("P").transform; t.position = new Vector3(x, y, 0); return t; };
+		Transform s = point(100, 0), e = point(100, 7), detour = point(100, 3.5f);
+		test.connections.Add(new PointConnection { type = PointConnection.ConnType.Walk, A = s, B = e });
+		test.connections.Add(new PointConnection { type = PointConnection.ConnType.Jump, A = s, B = detour });
+		test.connections.Add(new PointConnection { type = PointConnection.ConnType.Jump, A = detour, B = e });
+		test.connections.Add(new PointConnection { type = PointConnection.ConnType.Jump, A = point(70, 40), B = point(130, 20) });
+		go.SetActive(true);
+		Assert.True(test.FindPath(test.GetNearestNode(s.position), test.GetNearestNode(e.position), ref path));
+		Assert.Equal(8, path.Count);  // the walk
+		Near(new Vector3(130, 20, 0), test.GetEscapeNode(s.position).Position);
 	}
 
 	[Fact]
@@ -359,6 +376,30 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
+	public void Navigator2_LoopReturnsToTheFirstWaypointAndASingleWaypointHolds()
+	{
+		Start("level1");
+		Frames(5);
+		Transform guard = Find("Guard").transform, wpA = Find("WP_A").transform, mid = new GameObject("WP_Mid").transform;
+		mid.position = new Vector3(20, 1, 0);
+		var nav = guard.GetComponent<Navigator2>();
+		nav.PatrolWaypoints(new[] { wpA, mid }, Navigator2.PatrolMode.Loop);
+		bool atMid = false, backAtA = false;
+		for (int i = 0; i < 200; i++)
+		{
+			Frames(1);
+			atMid |= guard.position.x > 18.5f;
+			backAtA |= atMid && guard.position.x < 17.5f;
+		}
+		Assert.True(backAtA);
+
+		nav.PatrolWaypoints(new[] { wpA });
+		Frames(60);
+		Assert.InRange(guard.position.x, 15, 17.5f);
+		NoErrors();
+	}
+
+	[Fact]
 	public void RotateTowardsTarget_TurretNeverTurnsPastItsLimits()
 	{
 		Start("level1");
@@ -380,6 +421,18 @@ public class ContentTests : GameTest
 		watch(12);  // steeply above it: clockwise, past the start to the other limit
 		Near(new Vector3(-0.7071f, 0.7071f, 0), turret.forward, 0.01f);
 		Assert.InRange(most, 44.9f, 45.01f);
+
+		// A second turret whose clockwise side is free (360): the counter-clockwise limit still holds.
+		var free = new GameObject("FreeTurret");
+		free.transform.position = turret.position;
+		free.transform.rotation = aim;
+		free.AddComponent<RotateTowardsProxy>();
+		free.AddComponent<PlayMakerFSM>().Fsm.AddState("aim",
+			new RotateTowardsTarget { rotationSpeed = 90, maxClockwiseRotation = 360, maxCounterClockwiseRotation = 45 });
+		watch(1);
+		Near(new Vector3(-0.7071f, -0.7071f, 0), free.transform.forward, 0.01f);
+		watch(12);  // clockwise, past 45, all the way to the player
+		Near((Player.position - free.transform.position).normalized, free.transform.forward, 0.01f);
 	}
 
 	/// <summary>A child prefab with a rigidbody and no collider, so the children never bump into each other.</summary>
@@ -406,13 +459,13 @@ public class ContentTests : GameTest
 
 		List<Rigidbody> kids = Throw(SpawnDirectionMode.SpreadDown, at);
 		Assert.All(kids, k => Near(at, k.position));
-		Frames(1);  // pushes down, sideways -0.5, 0.5, 1.5 (integer halving) times 5
-		Assert.Equal(new[] { -0.05f, 0.05f, 0.15f }, kids.Select(k => (float)System.Math.Round(k.velocity.x, 3)));
+		Frames(1);  // pushes down, sideways -1, 0, 1 (centred) times 5
+		Assert.Equal(new[] { -0.1f, 0f, 0.1f }, kids.Select(k => (float)System.Math.Round(k.velocity.x, 3)));
 		Assert.All(kids, k => Assert.True(k.velocity.y < -0.9f));
 
 		kids = Throw(SpawnDirectionMode.SpreadToSides, at);
 		Frames(1);
-		Assert.Equal(new[] { -0.1f, 0.1f, 0.3f }, kids.Select(k => (float)System.Math.Round(k.velocity.x, 3)));
+		Assert.Equal(new[] { -0.2f, 0f, 0.2f }, kids.Select(k => (float)System.Math.Round(k.velocity.x, 3)));
 		Assert.All(kids, k => Assert.Equal(0, k.velocity.y));
 
 		kids = Throw(SpawnDirectionMode.Star, at, 4, 90);  // forward +x, turning toward +y
@@ -425,6 +478,8 @@ public class ContentTests : GameTest
 		Assert.Equal(new[] { 19f, 20f, 21f }, kids.Select(k => k.position.x));
 		kids = Throw(SpawnDirectionMode.SpreadEvenlyHorizontal, new Vector3(59.2f, 3, 0));  // WallRight from x 60
 		Assert.Equal(new[] { 58.2f, 59.2f }, kids.Select(k => (float)System.Math.Round(k.position.x, 3)));
+		kids = Throw(SpawnDirectionMode.SpreadEvenlyHorizontal, new Vector3(-9.3f, 3, 0));  // WallLeft up to x -10
+		Assert.Equal(new[] { -9.3f, -8.3f }, kids.Select(k => (float)System.Math.Round(k.position.x, 3)));
 
 		kids = Throw(SpawnDirectionMode.SpreadEvenlyVertical, at, offset: new Vector3(0, 0.5f, 0));
 		Assert.Equal(new[] { 4.5f, 5.5f, 6.5f }, kids.Select(k => k.position.y));

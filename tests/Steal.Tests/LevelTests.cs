@@ -126,6 +126,7 @@ public class LevelTests : GameTest
 		Get<PlayMakerFSM>("Guard").enabled = false;  // the guard stays at its post
 		Frames(20);
 		Run("send LevelController PickupWeapon grenade");
+		Assert.Equal(1, Level.currentWeaponRechargeRate);  // charged before the first shot
 		var guard = Get<NPCController>("Guard");
 		GameObject wall = Build.Obj("TestWall", null, 14.5f, 1.5f);
 		Build.Box(wall, 0.2f, 3);

@@ -91,6 +91,8 @@ public class MenuTests : GameTest
 		Assert.False(sm.isMusicMuted);
 		Near(0.5f, sm.musicVolume);
 		Near(0.5f * sm.maxMusicVolume, music.volume);
+		Run("click musicFxToggle", "pause", "resume", "click musicFxToggle");  // muted while the app was away
+		Near(0.5f, sm.musicVolume);
 		Run("click IOS_optionBackBtn", "frames 20");  // closing the options saves
 
 		Host.Start("mainMenu");  // the same PlayerPrefs
@@ -99,6 +101,15 @@ public class MenuTests : GameTest
 		Near(0.3f, Sm.soundVolume);
 		Near(0.5f, Get<UISlider>("musicVolume").value);
 		Near(0.3f, Get<UISlider>("soundFxVolume").value);
+
+		// Saved while muted: the next start is muted, and unmuting gives the levels back.
+		Run("click optionsBtn", "frames 20", "click soundFxToggle", "click musicFxToggle", "click IOS_optionBackBtn", "frames 20");
+		Host.Start("mainMenu");
+		Frames(1);
+		Assert.True(Sm.isSoundFxMuted && Sm.isMusicMuted && Sm.soundVolume == 0 && Sm.musicVolume == 0);
+		Run("click optionsBtn", "frames 20", "click soundFxToggle", "click musicFxToggle");
+		Near(0.3f, Sm.soundVolume);
+		Near(0.5f, Sm.musicVolume);
 		NoErrors();
 	}
 

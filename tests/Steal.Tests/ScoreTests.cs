@@ -70,6 +70,14 @@ public class ScoreTests : GameTest
 		Assert.Contains(fills, f => f > 0 && f < 1);
 		Assert.Equal(new[] { 1f, 0f, 0f }, new[] { Fill(1), Fill(2), Fill(3) });
 		Assert.Equal(0f, Time.timeScale);
+
+		// Retry clears the star's effect: shown again at the next exit, it stays still until its star comes.
+		var fx = Get<ParticleSystem>("star1Fx");
+		Run("click endRetry", "frames 2");
+		float cleared = fx.time;
+		ReachExit();
+		Frames(3);
+		Assert.Equal(cleared, fx.time);
 		NoErrors();
 	}
 
@@ -123,7 +131,8 @@ public class ScoreTests : GameTest
 		Run("click rateYes", "frames 5");
 		Assert.True(Logged("UniRate stand-in: the store page would open"));
 		Assert.Equal("level2", Application.loadedLevelName);
-		Run("pause", "resume", "frames 2");
+		Run("pause", "resume", "pause", "resume", "frames 2");  // the second trip away does not continue again
+		Assert.Single(Engine.log, l => l.Contains("Loading next level"));
 		Assert.Equal("level3", Application.loadedLevelName);
 		Assert.Equal(1, PlayerPrefs.GetInt("rated"));
 

@@ -131,9 +131,10 @@ namespace steal.audio
 			SetMusicVolume( musicVol );
 			SetSoundVolume( soundVol );
 
-			isSoundFxMuted = false;
+			// The stored mute states are applied over the stored levels.
+			isSoundFxMuted = PlayerPrefs.GetInt( SoundFxMutedKey, 0 ) == 1;
 			SetSoundFxMute( isSoundFxMuted );
-			isMusicMuted = false;
+			isMusicMuted = PlayerPrefs.GetInt( MusicMutedKey, 0 ) == 1;
 			// Music is forced muted here whenever the game doesn't have audio control, whatever
 			// the stored setting.
 			SetMusicMute( isMusicMuted );
@@ -148,10 +149,13 @@ namespace steal.audio
 
 		public void SaveSettings()
 		{
-			PlayerPrefs.SetFloat( SoundFxVolumeKey, soundVolume );
+			// A muted level is saved as the volume unmuting returns to, beside the mute state.
+			PlayerPrefs.SetFloat( SoundFxVolumeKey, isSoundFxMuted ? _prevSoundFxVolume : soundVolume );
+			PlayerPrefs.SetInt( SoundFxMutedKey, isSoundFxMuted ? 1 : 0 );
 			// musicVolume is the 0 to 1 value, so saving and loading round-trip through
 			// SetMusicVolume without drift.
-			PlayerPrefs.SetFloat( MusicVolumeKey, musicVolume );
+			PlayerPrefs.SetFloat( MusicVolumeKey, musicVolume == 0 ? _prevMusicVolume : musicVolume );
+			PlayerPrefs.SetInt( MusicMutedKey, isMusicMuted ? 1 : 0 );
 			PlayerPrefs.Save();
 		}
 
@@ -222,13 +226,14 @@ namespace steal.audio
 		public void SetMusicMute( bool isMuted )
 		{
 			// When the game lacks media control, music is muted regardless of the request.
-			if (!StealWinMobPlugin.StealPlugin.gameHasControl)
-				isMuted = true;
+			bool muteNow = isMuted || !StealWinMobPlugin.StealPlugin.gameHasControl;
 
-			if( isMuted )
+			if( muteNow )
 			{
-				// Saves the normalised volume so unmuting scales it back by maxMusicVolume.
-				_prevMusicVolume = musicVolume;
+				// Saves the normalised volume so unmuting scales it back by maxMusicVolume; music
+				// that is silent already keeps the volume saved before.
+				if( musicVolume > 0 )
+					_prevMusicVolume = musicVolume;
 				SetMusicVolume( 0f );
 			}
 			else
@@ -236,9 +241,9 @@ namespace steal.audio
 				SetMusicVolume( _prevMusicVolume );
 			}
 			// Written after SetMusicVolume, which also sets this flag, so the requested state
-			// wins.
+			// wins and is applied again once control returns.
 			isMusicMuted = isMuted;
-			OnMusicMute.Dispatch( isMuted );
+			OnMusicMute.Dispatch( muteNow );
 		}
 
 		public void SetMusicVolume( float v )

@@ -26,11 +26,11 @@ namespace steal.character
             if (view.animSet.characterType == CharacterAnimSet.TYPE_HUMAN)
             {
                 _animationFsm = CreateCharacterAnimationFsm();
-                _animationFsm.SendEvent(CharacterEvents.OnStand, null);
                 // Humans start empty-handed on the grenade anim set, which matches the fallback in
-                // GetAnimationSetNameByWeapon.
+                // GetAnimationSetNameByWeapon; its idle is the first clip played.
                 view.EnableWeaponMeshByName("none");
                 EnableAnimSetByName("grenade");
+                _animationFsm.SendEvent(CharacterEvents.OnStand, null);
             }
             else if (view.animSet.characterType == CharacterAnimSet.TYPE_ROBOT)
             {

@@ -27,15 +27,15 @@ namespace steal.character
             _blendTime = blendTime;
             _onFinishEvent = onFinishEvent;
             _clipName = GetAnimation(_anim);
-            // The state is taken from the set active at construction; a later set change leaves
-            // finish checks on the old clip.
             _animState = _animator[GetAnimation(_anim)]; 
         }
 
         public override void OnEnter()
         {
-            // Looked up again on each entry so the current set from the shared reference is used.
+            // Looked up again on each entry so the current set from the shared reference is used,
+            // for the clip played and the state its finish is read from.
             _clipName = GetAnimation(_anim);
+            _animState = _animator[_clipName];
             _animator.CrossFade(_clipName, _blendTime, UnityEngine.PlayMode.StopSameLayer);
         }
 

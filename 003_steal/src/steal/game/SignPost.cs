@@ -31,6 +31,7 @@ namespace steal.game
             if (collider == null)
             {
                 Debug.LogError(gameObject.name + " SignPost is missing a collider!");
+                return;
             }
             collider.isTrigger = true;
         }

@@ -78,6 +78,9 @@ namespace steal.menu
             credits.alpha = 0;
             mainItems.alpha = 0;
             loadingTxt.alpha = 0;
+			SetColliderState(credits.gameObject, false);
+			SetColliderState(options.gameObject, false);
+			SetColliderState(loadingTxt.gameObject, false);
 			
 			UIEventListener.Get(playBtn).onClick += PlayButtonClicked;
 			UIEventListener.Get(playBtn2).onClick += PlayButtonClicked;
@@ -100,15 +103,15 @@ namespace steal.menu
 				UIEventListener.Get(IOS_creditsBackBtn).onClick += IosOptionBackButton;
 			}
 			
-            EventDelegate.Add(musicVolume.onChange, OnMusicVolumeChange);
-            EventDelegate.Add(soundFxVolume.onChange, OnSoundFxVolumeChange);
-            
-            // Controls are set from the saved settings before the sliders' onChange handlers would
-            // push values back.
+            // Controls are set from the saved settings before the sliders' onChange handlers are
+            // added, so the handlers don't push values back.
             soundFxToggle.value = !soundMgr.isSoundFxMuted;
             musicFxToggle.value = !soundMgr.isMusicMuted;
             soundFxVolume.value = soundMgr.soundVolume;
             musicVolume.value = soundMgr.musicVolume;
+            
+            EventDelegate.Add(musicVolume.onChange, OnMusicVolumeChange);
+            EventDelegate.Add(soundFxVolume.onChange, OnSoundFxVolumeChange);
             
             soundMgr.OnMusicMute.AddListener(OnMusicMute);
             
@@ -300,7 +303,9 @@ namespace steal.menu
 			SetColliderState(panel.gameObject, true);
 			TweenAlpha t = TweenAlpha.Begin(panel.gameObject, fade_time, 1);
 			t.style = UITweener.Style.Once;
+			// Cleared on finish, as the panel's TweenAlpha is reused by the next fade.
 			t.onFinished.Add( new EventDelegate( ()=>{
+				t.onFinished.Clear();
 				if(callback != null)
 					callback();
 			}));
@@ -313,6 +318,7 @@ namespace steal.menu
 			TweenAlpha t = TweenAlpha.Begin(panel.gameObject, fade_time, 0.0f);
 			t.style = UITweener.Style.Once;
 			t.onFinished.Add( new EventDelegate( ()=>{
+				t.onFinished.Clear();
 				if(callback != null)
 					callback();
 			}));

@@ -28,8 +28,8 @@ namespace steal.weapon
 		public float rechargeRate 
 		{
 			// Rises from 0 right after a shot: with freq 2, 0.5 s after firing (2 - 0.5) / 2 =
-			// 0.75, so the rate is 0.25.
-			get { return 1 - Mathf.Min(1, (_nextFireTime - Time.time) / properties.freq); }
+			// 0.75, so the rate is 0.25. It stays at 1 once the cooldown is over.
+			get { return 1 - Mathf.Clamp01((_nextFireTime - Time.time) / properties.freq); }
 		}
 
 

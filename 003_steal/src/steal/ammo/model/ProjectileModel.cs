@@ -85,7 +85,7 @@ namespace steal.ammo.model
 					// call do nothing.
 					Explode();
 				}
-				else
+				else if( !_exploded )
 				{
 					// if we are still alive and bouncing, dispatch bounce signal
 					dispatcher.Dispatch( ProjectileEvents.Bounce );
@@ -122,7 +122,10 @@ namespace steal.ammo.model
 				DealDamage();
 
 				// spawn child objects if we have any
-				spawner.Spawn( transform );
+				if( spawner != null )
+				{
+					spawner.Spawn( transform );
+				}
 
 				// kill the grenade
 				Destroy( gameObject );
@@ -225,7 +228,7 @@ namespace steal.ammo.model
 					{
 						return;
 					}
-					float forceIncrement = 360 / spawner.spawnObjects.Length;
+					float forceIncrement = 360f / spawner.spawnObjects.Length;
 					float forceValue = 0f;
 					for( int i = 0; i < spawner.spawnObjects.Length; i++ )
 					{

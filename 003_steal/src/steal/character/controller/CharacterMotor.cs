@@ -112,7 +112,8 @@ namespace steal.character.controller
             {
                 pontentialCollision = true;
             }
-            if (Physics.CapsuleCast(topPoint, bottomPoint, radius, verticalMotion.normalized, out hit,
+            // As with x below, no cast runs along a zero y, which has no direction.
+            if (verticalMotion.y != 0 && Physics.CapsuleCast(topPoint, bottomPoint, radius, verticalMotion.normalized, out hit,
                 verticalMotion.magnitude + skinWidth, groundLayers))
             {
                 // Stops skinWidth short of the hit, so the capsule never rests inside the surface.

@@ -295,7 +295,9 @@ namespace steal.character.controller {
 
         void SetEscapeTarget() {
             PathNode escapeNode = _graph.GetEscapeNode(levelCtrl.playerPosition);
-            SetDestination(escapeNode.Position);
+            // A graph with no node near either corner of its bounds has no escape node.
+            if (escapeNode != null)
+                SetDestination(escapeNode.Position);
         }
 
         void SetRandomTarget() {
@@ -321,7 +323,7 @@ namespace steal.character.controller {
                 PhysicsUtils.timeToReachHeight(vertDist, 0.0f, gravity, out jumpSpeed, out jumpTime);
 
                 // Horizontal speed chosen to cover the x gap over the computed fall time.
-                _adjustedSpeed = Mathf.Abs((targetPoint.x - _tr.position.x) / Mathf.Max(jumpSpeed, jumpTime));
+                _adjustedSpeed = Mathf.Abs((targetPoint.x - _tr.position.x) / jumpTime);
                 _velocity.x = (Mathf.Sign(directionVec.x) * _adjustedSpeed);
             } else {
                 // walk as fast as possible
@@ -384,11 +386,13 @@ namespace steal.character.controller {
             if(_currentWaypointIdx == _waypointList.Length-1) {
                 // At the last index the direction flips for PingPong and the index goes back to 0;
                 // with the flipped direction the same waypoints are then visited in reverse order
-                // through the mirrored index.
+                // through the mirrored index. Loop goes back to -1, so the next step is waypoint 0.
+                // A single waypoint has nowhere else to go: the NPC stays there.
                 if (_patrolMode == PatrolMode.PingPong)
                     _increasingWaypointIdx = !_increasingWaypointIdx;
-                _currentWaypointIdx = 0;
-                ProcessState();
+                _currentWaypointIdx = _patrolMode == PatrolMode.Loop ? -1 : 0;
+                if (_waypointList.Length > 1)
+                    ProcessState();
             } else {
                 _state = NavState.PatrolWaypoints;
                 _stopped = false;
