@@ -250,10 +250,10 @@ public static partial class Scenes
 		var touch = controls.Add<TouchController>();
 		touch.cam = cam;
 		GameObject anchor = Build.Obj("Anchor", controls, 0.8f, -1.2f);
-		touch.buttons.Add(TouchBtn("touchLeft", anchor, TouchController.TouchKey.Left, EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS));
-		touch.buttons.Add(TouchBtn("touchRight", anchor, TouchController.TouchKey.Right, EditControlsView.RIGHT_BTN_DEFAULT_WORLDPOS));
-		touch.buttons.Add(TouchBtn("touchJump", anchor, TouchController.TouchKey.Jump, EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS));
-		touch.buttons.Add(TouchBtn("touchShoot", anchor, TouchController.TouchKey.Shoot, EditControlsView.SHOOT_BTN_DEFAULT_WORLDPOS));
+		touch.buttons.Add(TouchBtn("touchLeft", anchor, TouchController.TouchKey.Left, EditControlsView.LEFT_BTN_DEFAULT_LOCALPOS));
+		touch.buttons.Add(TouchBtn("touchRight", anchor, TouchController.TouchKey.Right, EditControlsView.RIGHT_BTN_DEFAULT_LOCALPOS));
+		touch.buttons.Add(TouchBtn("touchJump", anchor, TouchController.TouchKey.Jump, EditControlsView.JUMP_BTN_DEFAULT_LOCALPOS));
+		touch.buttons.Add(TouchBtn("touchShoot", anchor, TouchController.TouchKey.Shoot, EditControlsView.SHOOT_BTN_DEFAULT_LOCALPOS));
 
 		var view = hud.Add<HUDViewNGUI>();
 		view.weaponNameLabel = weaponName;

@@ -189,10 +189,10 @@ public static partial class Scenes
 
 		// The touch-button layout the level HUD shares: the game's default positions under one anchor.
 		GameObject anchor = Build.Obj("Anchor", root, 0.8f, -1.2f);
-		view.jumpBtn = TouchSpot("jumpBtn", anchor, EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
-		view.shootBtn = TouchSpot("shootBtn", anchor, EditControlsView.SHOOT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
-		view.leftBtn = TouchSpot("leftBtn", anchor, EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
-		view.rightBtn = TouchSpot("rightBtn", anchor, EditControlsView.RIGHT_BTN_DEFAULT_WORLDPOS).Add<EditableButton>();
+		view.jumpBtn = TouchSpot("jumpBtn", anchor, EditControlsView.JUMP_BTN_DEFAULT_LOCALPOS).Add<EditableButton>();
+		view.shootBtn = TouchSpot("shootBtn", anchor, EditControlsView.SHOOT_BTN_DEFAULT_LOCALPOS).Add<EditableButton>();
+		view.leftBtn = TouchSpot("leftBtn", anchor, EditControlsView.LEFT_BTN_DEFAULT_LOCALPOS).Add<EditableButton>();
+		view.rightBtn = TouchSpot("rightBtn", anchor, EditControlsView.RIGHT_BTN_DEFAULT_LOCALPOS).Add<EditableButton>();
 
 		view.backToMenuBtn = Build.Button("backToMenuBtn", root, -1.2f, 0.85f);
 		view.resetControlsBtn = Build.Button("resetControlsBtn", root, 1.2f, 0.85f);

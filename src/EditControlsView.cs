@@ -14,13 +14,10 @@ public class EditControlsView : MonoBehaviour {
 
 	private EditableButton[] _buttons;
 	private UIRoot _root;
-	/// <summary>
-	/// Despite the names these are applied as localPosition.
-	/// </summary>
-	public static Vector3 JUMP_BTN_DEFAULT_WORLDPOS = new Vector3(-1.233069f, 0.3268054f, 0f);
-	public static Vector3 SHOOT_BTN_DEFAULT_WORLDPOS = new Vector3(-1.997f, 0.3194761f, 0f);
-	public static Vector3 LEFT_BTN_DEFAULT_WORLDPOS = new Vector3(-0.6568f, 0.335f, 0f);
-	public static Vector3 RIGHT_BTN_DEFAULT_WORLDPOS = new Vector3(0.1138f, 0.335f, 0f);
+	public static Vector3 JUMP_BTN_DEFAULT_LOCALPOS = new Vector3(-1.233069f, 0.3268054f, 0f);
+	public static Vector3 SHOOT_BTN_DEFAULT_LOCALPOS = new Vector3(-1.997f, 0.3194761f, 0f);
+	public static Vector3 LEFT_BTN_DEFAULT_LOCALPOS = new Vector3(-0.6568f, 0.335f, 0f);
+	public static Vector3 RIGHT_BTN_DEFAULT_LOCALPOS = new Vector3(0.1138f, 0.335f, 0f);
 
 	// Use this for initialization
 	void Awake () {
@@ -60,10 +57,10 @@ public class EditControlsView : MonoBehaviour {
 
 	void OnResetAll(GameObject go)
 	{
-		jumpBtn.transform.localPosition = JUMP_BTN_DEFAULT_WORLDPOS;
-		shootBtn.transform.localPosition = SHOOT_BTN_DEFAULT_WORLDPOS;
-		leftBtn.transform.localPosition = LEFT_BTN_DEFAULT_WORLDPOS;
-		rightBtn.transform.localPosition = RIGHT_BTN_DEFAULT_WORLDPOS;
+		jumpBtn.transform.localPosition = JUMP_BTN_DEFAULT_LOCALPOS;
+		shootBtn.transform.localPosition = SHOOT_BTN_DEFAULT_LOCALPOS;
+		leftBtn.transform.localPosition = LEFT_BTN_DEFAULT_LOCALPOS;
+		rightBtn.transform.localPosition = RIGHT_BTN_DEFAULT_LOCALPOS;
 	}
 
 	/// <summary>

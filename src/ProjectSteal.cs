@@ -77,12 +77,12 @@ public class EnemyShoot : FsmStateAction
 {
     public FsmOwnerDefault gameObject;
     public FsmInt weaponSlot;
-    private NPCController _enemyMgr;
+    private NPCController _npcController;
 
     public override void OnEnter()
     {
         // The cached controller is cleared on each entry, so the target is looked up again.
-        _enemyMgr = null;
+        _npcController = null;
         DoShooting();
     }
 
@@ -94,12 +94,12 @@ public class EnemyShoot : FsmStateAction
 
     private void DoShooting()
     {
-        if (_enemyMgr == null)
+        if (_npcController == null)
         {
             GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
-            _enemyMgr = go.GetComponent<NPCController>();
+            _npcController = go.GetComponent<NPCController>();
         }
-        _enemyMgr.Shoot();
+        _npcController.Shoot();
     }
 	
 }
@@ -393,25 +393,25 @@ public class RotateTowardsTarget : FsmStateAction
     {
         if(_proxy.isReady)
         {
-            Vector3 tragetForward = _tr.forward;
+            Vector3 forward = _tr.forward;
             Vector3 targetDirection = _proxy.playerPosition - _tr.position;
             targetDirection.z = 0;
 
             // Acos of the dot product gives an unsigned angle of 0 to 180 degrees. The sign from
             // the cross product below makes it signed: negative is clockwise, positive is
             // counter-clockwise.
-            float dotProduct = Mathf.Acos(Vector3.Dot(tragetForward.normalized, targetDirection.normalized)) * Mathf.Rad2Deg;
+            float angle = Mathf.Acos(Vector3.Dot(forward.normalized, targetDirection.normalized)) * Mathf.Rad2Deg;
 
             // Direction of rotation = cross product
             // Cross.z < 0 == cw rotation
-            if(Vector3.Cross(tragetForward, targetDirection).z < 0)
+            if(Vector3.Cross(forward, targetDirection).z < 0)
             {
-                dotProduct *= -1;
+                angle *= -1;
             }
 
             // Mathf.Acos returns NaN when rounding pushes the dot product just past ±1. Such
             // frames are skipped so NaN never reaches _changeInAngle.
-            if(float.IsNaN(dotProduct) == false)
+            if(float.IsNaN(angle) == false)
             {
                  // Restrict rotation: a limit of 360 or more leaves that side free
                 if(maxCounterClockwiseRotation < 360 || maxClockwiseRotation < 360)
@@ -419,16 +419,16 @@ public class RotateTowardsTarget : FsmStateAction
                     // Have the npc rotate towards the closest angle to the player; with one side
                     // free there is no blocked arc to go around
                     if(maxCounterClockwiseRotation < 360 && maxClockwiseRotation < 360)
-                        dotProduct = GetAngleDirection(dotProduct);
-                    dotProduct = RestrictRotation(dotProduct);
+                        angle = GetAngleDirection(angle);
+                    angle = RestrictRotation(angle);
                 }
                 // The percent of the max rotation to slow down the turn speed
-                dotProduct = CalculateRotationSpeed(dotProduct);
+                angle = CalculateRotationSpeed(angle);
 
                 // _changeInAngle holds the total signed turn applied so far, and both limits are
                 // measured from it. OnEnter never resets it, so it carries over between entries.
-                _changeInAngle += dotProduct;
-        		_tr.Rotate(Vector3.forward * dotProduct, Space.World);
+                _changeInAngle += angle;
+        		_tr.Rotate(Vector3.forward * angle, Space.World);
             }
         }
         else if(targetLostEvent != null)

@@ -196,15 +196,15 @@ public class MenuTests : GameTest
 		Frames(1);
 		EditableButton jump = Get<EditableButton>("jumpBtn");
 		Run("drag leftBtn -138 200", "frames 1");  // above the jump button
-		Assert.NotEqual(EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS, Find("leftBtn").transform.localPosition);
+		Assert.NotEqual(EditControlsView.LEFT_BTN_DEFAULT_LOCALPOS, Find("leftBtn").transform.localPosition);
 		Assert.True(jump.areaRect.height < 200, "jump area " + jump.areaRect);
 		Run("click resetControlsBtn", "frames 1");
-		Near(EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS, Find("leftBtn").transform.localPosition);
+		Near(EditControlsView.LEFT_BTN_DEFAULT_LOCALPOS, Find("leftBtn").transform.localPosition);
 		Assert.Equal(Screen.height - 40, jump.areaRect.height);
 
 		Run("drag jumpBtn 48 24", "frames 1");  // 240 pixels a world unit
 		Vector3 moved = Find("jumpBtn").transform.localPosition;
-		Near(EditControlsView.JUMP_BTN_DEFAULT_WORLDPOS + new Vector3(0.2f, 0.1f, 0), moved);
+		Near(EditControlsView.JUMP_BTN_DEFAULT_LOCALPOS + new Vector3(0.2f, 0.1f, 0), moved);
 		Rect area = jump.areaRect;
 		Run("click backToMenuBtn", "frames 1");
 		Assert.Equal("mainMenu", Application.loadedLevelName);
@@ -213,7 +213,7 @@ public class MenuTests : GameTest
 
 		Run("load level1", "frames 1");
 		Near(moved, Find("touchJump").transform.localPosition);
-		Near(EditControlsView.LEFT_BTN_DEFAULT_WORLDPOS, Find("touchLeft").transform.localPosition);
+		Near(EditControlsView.LEFT_BTN_DEFAULT_LOCALPOS, Find("touchLeft").transform.localPosition);
 		NoErrors();
 	}
 

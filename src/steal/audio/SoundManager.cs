@@ -98,9 +98,9 @@ namespace steal.audio
 		{
 			var pooledGameObject = new GameObject("PooledSoundObjectInstance");
 			pooledGameObject.transform.parent = transform;
-			var ain = pooledGameObject.AddComponent<AudioSource>();
+			var audioSource = pooledGameObject.AddComponent<AudioSource>();
 			var so = pooledGameObject.AddComponent<SoundObject>();
-			so.audioSource = ain;
+			so.audioSource = audioSource;
 			so.soundMgr = this;
 			// The template is deactivated so the pool keeps only an inactive prototype.
 			pooledGameObject.SetActive(false);
@@ -111,12 +111,12 @@ namespace steal.audio
 			{
 				var obj = Instantiate(pooledGameObject) as GameObject;
 				obj.SetActive(true);
-				var ain2 = obj.GetComponent<AudioSource>();
+				var objAudioSource = obj.GetComponent<AudioSource>();
 				var soundObj = obj.GetComponent<SoundObject>();
 				soundObj.soundMgr = this;
-				ain2.clip = effectList[i].audioClip;
+				objAudioSource.clip = effectList[i].audioClip;
 				// Pre-made instances start silent and get their volume on spawn.
-				ain2.volume = 0;
+				objAudioSource.volume = 0;
 				_pool.AddInstance(obj);
 			}
 

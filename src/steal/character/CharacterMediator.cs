@@ -54,12 +54,12 @@ namespace steal.character
         {
             // Without a PlayerController an NPCController is assumed; if both are missing this
             // throws.
-            var cproto = GetComponent<PlayerController>();
-            if (cproto != null)
+            var player = GetComponent<PlayerController>();
+            if (player != null)
             {
-                cproto.controllerMoved.AddListener(OnControllerMoved);
-                cproto.weaponChanged.AddListener(OnWeaponChange);
-                cproto.dispatcher.AddListener("DEAD", OnCharacterDeath);
+                player.controllerMoved.AddListener(OnControllerMoved);
+                player.weaponChanged.AddListener(OnWeaponChange);
+                player.dispatcher.AddListener("DEAD", OnCharacterDeath);
             }
             else
             {

@@ -14,18 +14,17 @@ namespace steal.game {
 
 		public static ObjectPoolManager instance { get; private set; }
 
-		private List<Pool> _poolDict;
+		private List<Pool> _poolList;
 
 		/// <summary>
 		/// instance is set only after all pools are built; with several managers it holds the last
 		/// one to wake.
 		/// </summary>
 		void Awake () {
-			_poolDict = new List<Pool>();
+			_poolList = new List<Pool>();
 			for (int i=0;i<pools.Length;i++) {
-				string name = pools[i].prefab.name;
 				Pool pool = new Pool(pools[i].capacity,pools[i].prefab,transform);
-				_poolDict.Add(pool);
+				_poolList.Add(pool);
 			}
 			instance = this;
 		}
@@ -35,9 +34,9 @@ namespace steal.game {
 		/// Returns the first pool with a matching name, or null when none matches.
 		/// </summary>
 		public Pool GetPool(string name) {
-			for (int i=0;i<_poolDict.Count;i++) {
-				if (_poolDict[i].name == name) {
-					return _poolDict[i];
+			for (int i=0;i<_poolList.Count;i++) {
+				if (_poolList[i].name == name) {
+					return _poolList[i];
 				}
 			}
 			return null;

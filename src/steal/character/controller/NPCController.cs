@@ -112,11 +112,11 @@ namespace steal.character.controller {
             losCone.Restart();
             // reset navigator
             navigator.Restart();
-            var mediator = GetComponent<PlayMakerFSM>();
-            if (mediator != null) {
+            var fsm = GetComponent<PlayMakerFSM>();
+            if (fsm != null) {
                 // The PlayMaker state machine is reinitialized so its behaviour restarts from its
                 // initial state.
-                mediator.Fsm.Reinitialize();
+                fsm.Fsm.Reinitialize();
             }
             gameObject.SetActive(true);
             // notify HUD for damage received
