@@ -81,7 +81,7 @@ public class EditControlsView : MonoBehaviour {
 	void ProcessButton(EditableButton btn, bool finalSweep)
 	{
 		Rect thisRect = btn.rectBounds;
-		int touchTopLimit =  Screen.height - (int)40;
+		int touchTopLimit =  Screen.height - 40;
 		int touchBottomLimit = 0;
 		int nextTopMargin = touchTopLimit;
 		int nextBottomMargin = touchBottomLimit;
@@ -136,14 +136,13 @@ public class EditControlsView : MonoBehaviour {
 		if (finalSweep && topBtn != null)
 		{
 			nextTopMargin = (int)(topBtn.areaRect.y - topBtn.areaRect.height);
-			nextTopMargin = (int)Mathf.Max((float)nextTopMargin, (float)thisRect.yMax);
+			nextTopMargin = (int)Mathf.Max(nextTopMargin, thisRect.yMax);
 		}
 
 		if (finalSweep && bottomBtn != null)
 		{
 			nextBottomMargin = (int)(bottomBtn.areaRect.y);
-			int t =  (int)Mathf.Min((float)nextBottomMargin, (float)thisRect.yMin);
-			nextBottomMargin = t;
+			nextBottomMargin = (int)Mathf.Min(nextBottomMargin, thisRect.yMin);
 		}
 
 		Rect btnRect = btn.GetColliderRect();

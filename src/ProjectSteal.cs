@@ -269,7 +269,6 @@ public class NavigatorGotoWaypoint : FsmStateAction
     {
         GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
         _navigator = go.GetComponent<Navigator2>();
-        NPCModel model = go.GetComponent<NPCModel>();
         _navigator.GotoWaypoint(targetWaypoint);
         _eventSent = false;
     }

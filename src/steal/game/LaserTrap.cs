@@ -38,7 +38,7 @@ namespace steal.game
 			_tr = transform;
 			// Raycasts only see colliders on either mask, so anything else is passed through by
 			// the beam.
-			_layer = (int)reflectLayer | (int)damageLayer;
+			_layer = reflectLayer | damageLayer;
 		}
 
 		private void Start()

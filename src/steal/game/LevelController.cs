@@ -300,7 +300,7 @@ namespace steal.game
 			Debug.Log("Level finished in " + ts.Minutes + " minutes, " + ts.Seconds + " seconds.");
             // Truncated to whole seconds and never negative, e.g. 75.8 s gives 75.
             int levelCompletionTime = Mathf.Max(0, (int) levelRuntime);
-			Debug.Log("Final time " + (int)levelCompletionTime + " seconds");
+			Debug.Log("Final time " + levelCompletionTime + " seconds");
 
 			LevelPassedEvtData evt = gameScore.CalculateFinalScore(levelCompletionTime);
 			

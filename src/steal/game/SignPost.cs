@@ -54,7 +54,7 @@ namespace steal.game
                     _done = true;
                 }
 
-                levelCtrl.levelDispatcher.Dispatch(GameEvents.TutorialPopup, (object)_popupData);
+                levelCtrl.levelDispatcher.Dispatch(GameEvents.TutorialPopup, _popupData);
             }
         }
     }

@@ -255,7 +255,7 @@ namespace steal.character.controller {
                 actualLanding.y -= _graph.nodeRadius;
                 
                 Vector3 jumpPre, jumpTrajectory;
-                bool result = PhysicsUtils.trajectory(startPoint, actualLanding, maxJumpHeight, gravity, 
+                PhysicsUtils.trajectory(startPoint, actualLanding, maxJumpHeight, gravity, 
                                                         out jumpPre, out jumpTrajectory);
                 _velocity = jumpTrajectory;      
             } else {
