@@ -1,5 +1,5 @@
 // The host: the engine's part and no more. It registers the game's scenes (built in code, see
-// Scenes*.cs) and prefabs, starts the first scene, runs the frame loop and turns typed commands into
+// *Scenes.cs) and prefabs, starts the first scene, runs the frame loop and turns typed commands into
 // device input and the messages scene content would send. No part of the game.
 using System;
 using System.Globalization;

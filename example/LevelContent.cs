@@ -1,6 +1,6 @@
 // The host's level content (guard, traps) of the level scenes and the prefabs they use, built in code as the
-// scene files and prefabs would hold them: the guard zone (jobs 11, 15), the traps (job 16) and the camera shake
-// hotspot (job 10). No part of the game.
+// scene files and prefabs would hold them: the guard zone, the traps and the camera shake hotspot. No part of
+// the game.
 using UnityEngine;
 using HutongGames.PlayMaker;
 using Holoville.HOTween;
@@ -68,7 +68,7 @@ public static partial class Scenes
 		};
 	}
 
-	// ---- the guard zone: jobs 11, 15 -----------------------------------------------------------------
+	// ---- the guard zone ----------------------------------------------------------------------------
 
 	/// <summary>The nav graph, the waypoints and the guard who patrols them, chases and shoots the player.</summary>
 	static void Guard()
@@ -130,7 +130,7 @@ public static partial class Scenes
 		return go.transform;
 	}
 
-	// ---- the traps: jobs 16 and 10 ------------------------------------------------------------------
+	// ---- the traps ---------------------------------------------------------------------------------
 
 	/// <summary>Laser, acid, moving trap, turret and the camera shake hotspot, left to right.</summary>
 	static void Traps()

@@ -68,7 +68,7 @@ public static partial class Scenes
 		foreach (Collider c in panel.GetComponentsInChildren<Collider>(true)) c.enabled = false;
 	}
 
-	// ---- mainMenu: jobs 1-4 ------------------------------------------------------------------------
+	// ---- mainMenu ----------------------------------------------------------------------------------
 
 	static void MainMenu()
 	{
@@ -118,7 +118,7 @@ public static partial class Scenes
 		Build.Label("loadingTxtLabel", view.loadingTxt.gameObject, "Loading...");
 	}
 
-	// ---- levelPackSelect: job 5 --------------------------------------------------------------------
+	// ---- levelPackSelect ---------------------------------------------------------------------------
 
 	static void LevelPackSelect()
 	{
@@ -139,7 +139,7 @@ public static partial class Scenes
 		view.levelSelectScene3 = "levelSelect_3";
 	}
 
-	// ---- levelSelect_1: job 6 ----------------------------------------------------------------------
+	// ---- levelSelect_1 -----------------------------------------------------------------------------
 
 	static void LevelSelect()
 	{
@@ -178,7 +178,7 @@ public static partial class Scenes
 		}
 	}
 
-	// ---- EditControls: job 7 -----------------------------------------------------------------------
+	// ---- EditControls ------------------------------------------------------------------------------
 
 	static void EditControls()
 	{

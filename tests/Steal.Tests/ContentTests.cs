@@ -42,7 +42,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job10_CameraFollowsPlayerAndShakesOnlyNearAVisibleHotspot()
+	public void CameraFollowsPlayerAndShakesOnlyNearAVisibleHotspot()
 	{
 		Start("level1");
 		Frames(5);
@@ -61,7 +61,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job11_PlayerClipsFollowControllerAndWeapon()
+	public void PlayerClipsFollowControllerAndWeapon()
 	{
 		Start("level1");
 		Frames(20);
@@ -98,7 +98,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job15_GuardPatrolsChasesShootsDiesDropsLootAndResets()
+	public void GuardPatrolsChasesShootsDiesDropsLootAndResets()
 	{
 		Start("level1");
 		Transform guard = Find("Guard").transform;
@@ -135,7 +135,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job16_TrapsHurtReturnTurnAndSpawn()
+	public void TrapsHurtReturnTurnAndSpawn()
 	{
 		Start("level1");
 		Transform mover = Find("Mover").transform, turret = Find("Turret").transform;
@@ -170,7 +170,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job23_PooledEffectsByIdAndOneLoopingMusicTrack()
+	public void PooledEffectsByIdAndOneLoopingMusicTrack()
 	{
 		Start("level1");
 		Frames(2);
@@ -202,7 +202,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job24_PoolsHandOutReuseAndGrow()
+	public void PoolsHandOutReuseAndGrow()
 	{
 		Start("level1");
 		Frames(1);
@@ -236,7 +236,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job26_RandomActionsInAPlayMakerFsm()
+	public void RandomActionsInAPlayMakerFsm()
 	{
 		Start("level1");
 		var coin = new RandomBool();
@@ -272,7 +272,7 @@ public class ContentTests : GameTest
 	}
 
 	[Fact]
-	public void Job27_SmallTools()
+	public void SmallTools()
 	{
 		Start("level1");
 		Frames(2);

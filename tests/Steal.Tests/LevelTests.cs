@@ -1,4 +1,4 @@
-// In-level jobs (level start, player movement, weapons and projectiles, pickups, damage and respawn, tutorial
+// In-level play (level start, player movement, weapons and projectiles, pickups, damage and respawn, tutorial
 // signs, pause) and the motor and HUD rules they rest on, driven through the host's level scenes.
 using System.Linq;
 using UnityEngine;
@@ -61,7 +61,7 @@ public class LevelTests : GameTest
 		Assert.Null(Find("Grenade(Clone)"));
 	}
 
-	// ---- jobs -------------------------------------------------------------------------------------
+	// ---- play --------------------------------------------------------------------------------------
 
 	[Fact]
 	public void LevelStartSpawnsPlayerAndFillsHud()

@@ -1,4 +1,4 @@
-// Menu and settings jobs (splash, main menu, sound settings, remove ads, level pack select, level selection,
+// Menus and settings (splash, main menu, sound settings, remove ads, level pack select, level selection,
 // edit controls) driven through the host's menu scenes, then the rules they rest on:
 // EditControlsView touch areas, LevelPackController.
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ public class MenuTests : GameTest
 	static bool ButtonOn(string name) { return Get<UIButton>(name).enabled; }
 	static void Near(float expected, float actual, float tolerance = 0.001f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
 
-	// ---- jobs ------------------------------------------------------------------------------------
+	// ---- menus -----------------------------------------------------------------------------------
 
 	[Fact]
 	public void Splash_FadesPanelsInTurnWithInputOffThenSkipsOnSecondVisit()

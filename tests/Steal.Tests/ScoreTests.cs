@@ -1,4 +1,4 @@
-// Jobs: level exit and score, end-screen actions, rate prompt, ads, analytics, and the
+// Level exit and score, end-screen actions, rate prompt, ads, analytics, and the
 // GameScore rules they rest on, driven through the host's scenes.
 using System;
 using System.Linq;
@@ -48,7 +48,7 @@ public class ScoreTests : GameTest
 		Frames(65);
 	}
 
-	// ---- the jobs --------------------------------------------------------------------------------
+	// ---- level end -------------------------------------------------------------------------------
 
 	[Fact]
 	public void LevelExit_FreezesLevel_ShowsScoreAndStars_SavesHighscore()
