@@ -12,7 +12,7 @@ public class ScoreStarsView : EventView {
 	
 	public SoundManager soundMgr { get; set; }
 	
-	private int _starsLeft;
+	private int _currentStar;
 	private int _starsAwarded;
 	private SpriteFillTween _activeTween;
 	private float _startTime;
@@ -47,7 +47,7 @@ public class ScoreStarsView : EventView {
 		SetScoreStars(0);
 		
 		_starsAwarded = stars;
-		_starsLeft = 0;
+		_currentStar = 0;
 		
 		if(stars == 0) {
 			return;
@@ -58,11 +58,11 @@ public class ScoreStarsView : EventView {
 	}
 
 	void StartStarTween() {
-		if(starParticleFx[_starsLeft] != null) {
-			starParticleFx[_starsLeft].Play();
+		if(starParticleFx[_currentStar] != null) {
+			starParticleFx[_currentStar].Play();
 		}
-		soundMgr.SpawnSound(soundFxIds[_starsLeft], transform.position);
-		_activeTween = SpriteFillTween.Begin(scoreStars[_starsLeft], 0, 1, scoreStarsTweenDuration, OnStarTweenFinish);
+		soundMgr.SpawnSound(soundFxIds[_currentStar], transform.position);
+		_activeTween = SpriteFillTween.Begin(scoreStars[_currentStar], 0, 1, scoreStarsTweenDuration, OnStarTweenFinish);
 	}
 	
 	/// <summary>
@@ -70,13 +70,13 @@ public class ScoreStarsView : EventView {
 	/// filled.
 	/// </summary>
 	void OnStarTweenFinish(SpriteFillTween tween) {
-		_starsLeft++;
-		if(_starsLeft < _starsAwarded) {
-			if(starParticleFx[_starsLeft] != null) {
-				starParticleFx[_starsLeft].Play();
+		_currentStar++;
+		if(_currentStar < _starsAwarded) {
+			if(starParticleFx[_currentStar] != null) {
+				starParticleFx[_currentStar].Play();
 			}
-			soundMgr.SpawnSound(soundFxIds[_starsLeft], transform.position);
-			_activeTween = SpriteFillTween.Begin(scoreStars[_starsLeft], 0, 1, scoreStarsTweenDuration, OnStarTweenFinish);	
+			soundMgr.SpawnSound(soundFxIds[_currentStar], transform.position);
+			_activeTween = SpriteFillTween.Begin(scoreStars[_currentStar], 0, 1, scoreStarsTweenDuration, OnStarTweenFinish);	
 		}	
 	}
 

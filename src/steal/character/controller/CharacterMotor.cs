@@ -87,8 +87,8 @@ namespace steal.character.controller
             if (Vector3.Dot(motion, motion) == 0) return _collisionFlags;
 
             // Calculate top and bottom points where the capsule casts will be done
-            Vector3 topPoint = _transform.position + _p1;
-            Vector3 bottomPoint = _transform.position + _p2;
+            Vector3 bottomPoint = _transform.position + _p1;
+            Vector3 topPoint = _transform.position + _p2;
             Vector3 verticalMotion = new Vector3(0, motion.y, 0);
             Vector3 horizontalMotion = new Vector3(motion.x, 0, 0);
 
@@ -107,13 +107,13 @@ namespace steal.character.controller
 
             // Diagonal cast; it only counts when the vertical and horizontal casts both miss, as
             // with a corner hit.
-            if (Physics.CapsuleCast(topPoint, bottomPoint, radius, motion.normalized, out potentialHit,
+            if (Physics.CapsuleCast(bottomPoint, topPoint, radius, motion.normalized, out potentialHit,
                 motion.magnitude + skinWidth, groundLayers))
             {
                 pontentialCollision = true;
             }
             // As with x below, no cast runs along a zero y, which has no direction.
-            if (verticalMotion.y != 0 && Physics.CapsuleCast(topPoint, bottomPoint, radius, verticalMotion.normalized, out hit,
+            if (verticalMotion.y != 0 && Physics.CapsuleCast(bottomPoint, topPoint, radius, verticalMotion.normalized, out hit,
                 verticalMotion.magnitude + skinWidth, groundLayers))
             {
                 // Stops skinWidth short of the hit, so the capsule never rests inside the surface.
@@ -125,7 +125,7 @@ namespace steal.character.controller
                 OnMotorCollided(hit);
             }
             // The x check skips a cast along zero, which has no direction.
-            if (horizontalMotion.x != 0 && Physics.CapsuleCast(topPoint, bottomPoint, radius, horizontalMotion.normalized, out hit,
+            if (horizontalMotion.x != 0 && Physics.CapsuleCast(bottomPoint, topPoint, radius, horizontalMotion.normalized, out hit,
                 horizontalMotion.magnitude + skinWidth, groundLayers))
             {
                 deltaMotion.x = horizontalMotion.normalized.x * (hit.distance - skinWidth);
