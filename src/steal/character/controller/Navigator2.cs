@@ -256,7 +256,7 @@ namespace steal.character.controller {
                 
                 Vector3 jumpPre, jumpTrajectory;
                 PhysicsUtils.trajectory(startPoint, actualLanding, maxJumpHeight, gravity, 
-                                                        out jumpPre, out jumpTrajectory);
+                                        out jumpPre, out jumpTrajectory);
                 _velocity = jumpTrajectory;      
             } else {
                 _useAdjustedSpeed = true;
